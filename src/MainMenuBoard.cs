@@ -80,7 +80,7 @@ public class MainMenuBoard : MenuBoard {
 	}
 	
 	public void Initialize(Menu parentMenu) {
-		base.Initialize(parentMenu);
+		base.Initialize(parentMenu, null, null);
 		
 		// The stored range must be a valid index from 0 to 3, or UpdateButtons selects nothing.
 		selectedButton = ConfigurationManager.Instance.targetRangeRange;

@@ -113,7 +113,7 @@ public class TargetRangeGame : GameManager
         numRound = 0;
         Singletons.ingameMenu.SetNumPlayers(numberOfPlayers);
         ShowOnlyTargetsForCurrentRange();
-        windType = range == Range.FarWithWind ? GameManager.WindType.Fixed : GameManager.WindType.None;
+        windType = range == Range.FarWithWind ? GameManager.WindType.ChangesOnDemand : GameManager.WindType.None;
 
         foreach (var player in players)
         {
