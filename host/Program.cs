@@ -8,7 +8,7 @@ using System.Linq;
 using UnityEngine;
 using UObject = UnityEngine.Object;
 
-static class Program
+public static class Program
 {
     const string Usage =
         "usage: host [--level NAME] [--platform Standalone|Editor|WebPlayer|Android] [--language LANGUAGE]\n" +
@@ -81,7 +81,8 @@ static class Program
         return 0;
     }
 
-    static void Command(string line)
+    /// <summary>Runs one typed command (also used by the tests).</summary>
+    public static void Command(string line)
     {
         int sp = line.IndexOf(' ');
         string cmd = (sp < 0 ? line : line.Substring(0, sp)).ToLowerInvariant();
@@ -201,6 +202,14 @@ static class Program
 
     static void Look()
     {
+        Console.WriteLine("on screen:");
+        foreach (string line in OnScreen()) Console.WriteLine("  " + line);
+    }
+
+    /// <summary>What `look` prints: visible texts top to bottom, GUI texts, enabled cameras.</summary>
+    public static List<string> OnScreen()
+    {
+        var lines = new List<string>();
         var texts = new List<(Vector3 at, string text)>();
         foreach (TextMesh tm in UObject.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>())
         {
@@ -209,12 +218,12 @@ static class Program
             if (r && !r.enabled) continue;
             if (Project(tm.transform.position, tm.gameObject.layer, out Vector3 s, out _)) texts.Add((s, Flat(tm.text)));
         }
-        Console.WriteLine("on screen:");
         foreach (var t in texts.OrderByDescending(t => Math.Round(t.at.y)).ThenBy(t => t.at.x))
-            Console.WriteLine("  text: " + t.text + "  (" + Fmt(t.at.x) + " " + Fmt(t.at.y) + ")");
+            lines.Add("text: " + t.text + "  (" + Fmt(t.at.x) + " " + Fmt(t.at.y) + ")");
         foreach (string g in EngineHost.guiTexts ?? new List<string>())
-            Console.WriteLine("  gui: " + Flat(g));
-        Console.WriteLine("  cameras: " + string.Join(", ", Cameras().OrderBy(c => c.depth).Select(c => c.name)));
+            lines.Add("gui: " + Flat(g));
+        lines.Add("cameras: " + string.Join(", ", Cameras().OrderBy(c => c.depth).Select(c => c.name)));
+        return lines;
     }
 
     static string Flat(string s) => (s ?? "").Replace("\r", "").Replace("\n", " ").Trim();
