@@ -14,7 +14,7 @@ public static class Program
         "usage: host [--level NAME] [--platform Standalone|Editor|WebPlayer|Android] [--language LANGUAGE]\n" +
         "            [--data DIR] [--screen WxH]\n" +
         "commands (one a line on standard input): wait SECONDS | down X Y|NAME | move X Y|NAME | up |\n" +
-        "  click X Y|NAME | rightclick | key KEYNAME | finger ID down|move|up X Y | tilt X Y Z |\n" +
+        "  click X Y|NAME | rightclick | key KEYNAME | type TEXT | finger ID down|move|up X Y | tilt X Y Z |\n" +
         "  where NAME | look | quit";
 
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -111,6 +111,7 @@ public static class Program
                 EngineHost.PressKey(ParseEnum<KeyCode>(a[0], "key"));
                 Frames(1);
                 break;
+            case "type": EngineHost.TypeText(rest); Frames(1); break;
             case "finger":
                 if (a.Length != 4 || !int.TryParse(a[0], out int id)) throw new ArgumentException("finger ID down|move|up X Y");
                 TouchPhase phase = a[1].ToLowerInvariant() switch
@@ -132,7 +133,7 @@ public static class Program
                 break;
             case "look": Look(); break;
             case "quit": quit = true; break;
-            default: throw new ArgumentException("unknown command '" + cmd + "' (wait, down, move, up, click, rightclick, key, finger, tilt, where, look, quit)");
+            default: throw new ArgumentException("unknown command '" + cmd + "' (wait, down, move, up, click, rightclick, key, type, finger, tilt, where, look, quit)");
         }
     }
 

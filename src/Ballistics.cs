@@ -143,9 +143,9 @@ public class Ballistics
 		
 		Vector3 cross = Vector3.Cross(predictedTargetPos-ownPosition, windCompensatedDirection);
 
-		// Only the sign of the cross product's z decides the turn direction around Y, and the turn
-		// uses the full 3D angle between the two vectors.
-		float handedness = (cross.z < 0.0f) ? angle : -angle;
+		// The sign of the cross product's y decides the turn direction around Y, against the wind,
+		// and the turn uses the full 3D angle between the two vectors.
+		float handedness = (cross.y < 0.0f) ? angle : -angle;
 		
 		Quaternion offset = Quaternion.AngleAxis(handedness, Vector3.up);
 

@@ -452,6 +452,13 @@ public class Menu : MonoBehaviour, IMenuParent
         parallaxController = transform.Find("CameraPivot").GetComponent<CenteredLookController>();
 		if ( Application.isWebPlayer )
 	    	parallaxController.maximumAngle = 2.5f;
+        ConnectionGUI networkManager = Singletons.networkManager;
+        if (networkManager)
+        {
+            networkManager.onSlider1Changed += OnNetworkSlider1;
+            networkManager.onSlider2Changed += OnNetworkSlider2;
+            networkManager.onSlider3Changed += OnNetworkSlider3;
+        }
         if (sMenuPrefab == null)
         {
             sMenuPrefab = Resources.Load("Menus/Menu") as GameObject;

@@ -70,5 +70,8 @@ namespace UnityEngine
         public static void SetTouch(int fingerId, TouchPhase phase, float x, float y) { Input.SetTouch(fingerId, phase, x, y); }
 
         public static void SetAcceleration(Vector3 a) { Input.SetAcceleration(a); }
+
+        /// <summary>Typed during the next frame (Input.inputString).</summary>
+        public static void TypeText(string text) { Input.TypeText(text); }
     }
 }

@@ -15,12 +15,21 @@ namespace UnityEngine
             return Input.GetMouseButtonDown(0) && position.Contains(new Vector2(mouse.x, Screen.height - mouse.y));
         }
 
-        /// <summary>No keyboard here: returns the text as given.</summary>
+        /// <summary>A mouse press in the field gives it the keyboard; while it has it, the text typed in this frame
+        /// (Input.inputString, '\b' deleting the last character) edits the text it returns.</summary>
         public static string TextField(Rect position, string text)
         {
+            Vector3 mouse = Input.mousePosition;
+            if (Input.GetMouseButtonDown(0) && position.Contains(new Vector2(mouse.x, Screen.height - mouse.y))) keyboardField = position;
+            if (keyboardField == position)
+                foreach (char c in Input.inputString)
+                    text = c == '\b' ? (text.Length > 0 ? text.Substring(0, text.Length - 1) : text) : c == '\n' || c == '\r' ? text : text + c;
             EngineHost.guiTexts.Add(text);
             return text;
         }
+
+        /// <summary>The rect of the text field that has the keyboard.</summary>
+        internal static Rect? keyboardField;
 
         public static void Label(Rect position, string text) { EngineHost.guiTexts.Add(text); }
 

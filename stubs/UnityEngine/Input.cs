@@ -12,12 +12,14 @@ namespace UnityEngine
         static readonly List<KeyCode> hostKeys = new List<KeyCode>();
         static readonly Dictionary<int, Touch> hostTouches = new Dictionary<int, Touch>();
         static Vector3 hostAcceleration = new Vector3(0, 0, -1);
+        static string hostInputString = "";
 
         // Seen by this frame
         static Vector3 mouse, previousMouse;
         static readonly bool[] buttons = new bool[3], previousButtons = new bool[3];
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), previousKeys = new HashSet<KeyCode>();
         static readonly List<Touch> frameTouches = new List<Touch>();
+        static string frameInputString = "";
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return buttons[button]; }
@@ -42,11 +44,15 @@ namespace UnityEngine
 
         public static Vector3 acceleration { get { return hostAcceleration; } }
 
+        /// <summary>The characters typed in this frame; a Backspace press gives '\b'.</summary>
+        public static string inputString { get { return frameInputString; } }
+
         // Host side (EngineHost)
 
         internal static void SetMousePosition(float x, float y) { hostMouse = new Vector3(x, y, 0); }
         internal static void SetMouseButton(int button, bool down) { hostButtons[button] = down; }
-        internal static void PressKey(KeyCode key) { hostKeys.Add(key); }
+        internal static void PressKey(KeyCode key) { hostKeys.Add(key); if (key == KeyCode.Backspace) hostInputString += "\b"; }
+        internal static void TypeText(string text) { hostInputString += text; }
         internal static void SetAcceleration(Vector3 a) { hostAcceleration = a; }
 
         internal static void SetTouch(int fingerId, TouchPhase phase, float x, float y)
@@ -68,6 +74,8 @@ namespace UnityEngine
             keys.Clear();
             keys.UnionWith(hostKeys);
             hostKeys.Clear();
+            frameInputString = hostInputString;
+            hostInputString = "";
 
             // Touches of the last frame age: ended ones go, new or moved ones stand still.
             frameTouches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
@@ -102,6 +110,8 @@ namespace UnityEngine
             hostTouches.Clear();
             frameTouches.Clear();
             hostAcceleration = new Vector3(0, 0, -1);
+            hostInputString = frameInputString = "";
+            GUI.keyboardField = null;
         }
     }
 

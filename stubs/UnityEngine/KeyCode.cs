@@ -5,6 +5,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
+        Backspace = 8,
         Escape = 27,
         A = 97,
         D = 100,
