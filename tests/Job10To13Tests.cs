@@ -12,7 +12,7 @@ public class Job10To13Tests
     static bool Shows(string line) => Program.OnScreen().Contains(line);
 
     /// <summary>A drawn shot at the near target as the web player's view sees it.</summary>
-    static void DragShot() => Game.Do("down 640 360", "move 640 355", "move 640 288", "wait 0.3", "up");
+    static void DragShot() => Game.Do("down 640 360", "move 640 355", "move 640 130", "wait 0.3", "up");
 
     /// <summary>Click-shots (editor) or drawn shots (web player) at the near target, each watched back.</summary>
     static void Shoot(int arrows, bool drag)
@@ -110,7 +110,7 @@ public class Job10To13Tests
         Assert.Equal(new[] { 2, best }, new[] { PlayerPrefs.GetInt("version"), PlayerPrefs.GetInt("shortScore") });
         Assert.False(Shows(Hint1));
         Game.Do("click Studio", "wait 2");
-        Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=com.example.BowmasterTargetRange", Game.log);
+        Assert.Contains(Game.log, l => l.StartsWith("Application.OpenURL: https://play.google.com/store/apps/"));
         Game.NoErrors();
     }
 

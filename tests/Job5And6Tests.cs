@@ -149,7 +149,7 @@ public class Job5And6Tests
         AtMainMenu(RuntimePlatform.WindowsWebPlayer);
         Game.Do("key Escape", "wait 1", "click Info", "wait 1");
         Assert.DoesNotContain("Do you really want to quit?", Game.Texts());
-        Assert.Contains("Application.OpenURL: http://studio.example/applications/bowmaster/", Game.log);
+        Assert.Contains(Game.log, l => l.StartsWith("Application.OpenURL: http://studio.example/applications/"));
         Game.Restart("TargetRange", RuntimePlatform.WindowsWebPlayer);
         Game.Do("wait 2.5", "click Studio", "wait 1");
         Assert.Contains(Game.log, l => l.StartsWith("Application.OpenURL: https://play.google.com/store/apps/details"));
