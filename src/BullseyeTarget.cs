@@ -126,5 +126,6 @@ public class BullseyeTarget : ArrowTarget
 
 	void Vibrate()
 	{
+		Handheld.Vibrate();
 	}
 }
