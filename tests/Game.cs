@@ -27,6 +27,7 @@ static class Game
         log.Clear();
         EngineHost.log = line => log.Add(line);
         EngineHost.Reset(data, platform, language);
+        UnityEngine.Random.seed = 7;
         foreach (Type t in new[] { typeof(ConfigurationManager), typeof(TranslationManager) })
             t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         EngineHost.LoadLevel(level);

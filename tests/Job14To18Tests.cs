@@ -50,6 +50,7 @@ public class Job14To18Tests
         Assert.Equal((true, false), (a.activeSelf, b.activeSelf));
         Network.ReceiveRPC("Check1", false);
         Network.ReceiveRPC("Check2", true);
+        Network.ReceiveRPC("Check7", false);
         Assert.False(RenderSettings.fog);
         Network.ReceiveRPC("Check7", true);
         Assert.Equal((false, true, true), (a.activeSelf, b.activeSelf, RenderSettings.fog));
