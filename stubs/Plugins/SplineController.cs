@@ -16,9 +16,6 @@ public class SplineController : MonoBehaviour
 	public GameObject SplineRoot;
 	public float Duration = 10f;
 
-	/// <summary>The same as Duration (either name works in a layout).</summary>
-	public float duration { get { return Duration; } set { Duration = value; } }
-
 	private Vector3[] positions;
 	private Quaternion[] rotations;
 	private OnEndCallback onEnd;

@@ -12,9 +12,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName { get; internal set; } = "";
 
-        /// <summary>Replaces the scene with Scenes/name.scene now.</summary>
-        public static void LoadLevel(string name) { Engine.LoadLevel(name); }
-
         /// <summary>The level is loaded at the end of this frame; the operation is done from then on.</summary>
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevelAtEndOfFrame(name); }
 
@@ -37,12 +34,10 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
         OSXWebPlayer = 3,
         WindowsWebPlayer = 5,
         WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
     }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
         public int samples { get; internal set; }
         public int channels { get; internal set; } = 1;
         public int frequency { get; internal set; } = 44100;
-        public bool isReadyToPlay => true;
 
         /// <summary>Reads a PCM .wav header: length = data bytes / (rate * channels * bytes per sample).</summary>
         internal static AudioClip LoadFile(string fullPath)

@@ -18,34 +18,6 @@ namespace UnityEngine
 
         public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-        public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-        public bool Contains(Vector3 p)
-        {
-            Vector3 a = min, b = max;
-            return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
-        }
-        public bool Intersects(Bounds o)
-        {
-            Vector3 a = min, b = max, c = o.min, d = o.max;
-            return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
-        }
-        public float SqrDistance(Vector3 point)
-        {
-            Vector3 a = min, b = max, c = point;
-            float dx = Math.Max(0f, Math.Max(a.x - c.x, c.x - b.x)), dy = Math.Max(0f, Math.Max(a.y - c.y, c.y - b.y)), dz = Math.Max(0f, Math.Max(a.z - c.z, c.z - b.z));
-            return dx * dx + dy * dy + dz * dz;
-        }
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-        /// <summary>Distance along the ray to the box (negative if the origin is inside).</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            int axis; bool entering;
-            bool hit = SlabTest(ray.origin, ray.direction, min, max, out float tEnter, out float tExit, out axis, out entering);
-            distance = hit ? (tEnter >= 0f ? tEnter : -tExit) : 0f;
-            return hit;
-        }
 
         // Ray/box slab test in the box's space. axis: the axis of the entry face (-1 if none).
         internal static bool SlabTest(Vector3 o, Vector3 d, Vector3 bmin, Vector3 bmax, out float tEnter, out float tExit, out int axis, out bool entering)

@@ -4,23 +4,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     /// <summary>Perspective (or orthographic) projection between the world and the screen; nothing is drawn.</summary>
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;          // vertical, degrees
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         public bool orthographic;
         public float orthographicSize = 5f;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);   // normalized viewport on the screen
-        public bool useOcclusionCulling = true, hdr;
-        public RenderTexture targetTexture;
         float m_Aspect = -1f;
 
         /// <summary>The enabled camera on an active object tagged MainCamera (lowest depth first).</summary>
@@ -35,25 +31,11 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => null;
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (Camera c in (Camera[])FindObjectsOfType(typeof(Camera))) if (c.enabled) list.Add(c);
-                list.Sort((a, b) => a.depth.CompareTo(b.depth));
-                return list.ToArray();
-            }
-        }
-
         public float aspect
         {
             get { if (m_Aspect > 0f) return m_Aspect; float h = pixelHeight; return h > 0f ? pixelWidth / h : 1f; }
             set { m_Aspect = value; }
         }
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public Rect pixelRect
         {
@@ -111,17 +93,5 @@ namespace UnityEngine
         /// <summary>Screen pixels (bottom-left origin); z is the distance along the camera's forward axis.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreen(WorldToViewportPoint(position));
         public Vector3 WorldToViewportPoint(Vector3 position) => CameraToViewport(ToCamera(position));
-        /// <summary>z of the input is the distance in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewport(position));
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ToWorld(ViewportToCamera(position));
-        public Vector3 ScreenToViewportPoint(Vector3 position) => ScreenToViewport(position);
-        public Vector3 ViewportToScreenPoint(Vector3 position) => ViewportToScreen(position);
-
-        public void Render() { }
-    }
-
-    public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 }

@@ -6,32 +6,9 @@ namespace UnityEngine
     {
         bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger;
-        public PhysicMaterial material, sharedMaterial;
-
-        /// <summary>The Rigidbody on this object or the nearest parent.</summary>
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Rigidbody rb = t.GetComponent<Rigidbody>();
-                    if (rb != null) return rb;
-                }
-                return null;
-            }
-        }
 
         /// <summary>World axis-aligned bounds.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = default(RaycastHit);
-            if (!IntersectRay(ray.origin, ray.direction, out hitInfo)) return false;
-            return hitInfo.distance <= distance;
-        }
 
         /// <summary>Nearest hit along a normalized world direction, at distance &gt;= 0, from outside the shape.</summary>
         internal virtual bool IntersectRay(Vector3 origin, Vector3 direction, out RaycastHit hit)
@@ -127,38 +104,5 @@ namespace UnityEngine
             hit.m_Distance = t;
             return true;
         }
-    }
-
-    /// <summary>Hit as the box of its mesh bounds.</summary>
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public bool convex, smoothSphereCollisions;
-
-        Mesh UsedMesh
-        {
-            get
-            {
-                if (sharedMesh != null) return sharedMesh;
-                MeshFilter mf = GetComponent<MeshFilter>();
-                return mf != null ? mf.sharedMesh : null;
-            }
-        }
-
-        public override Bounds bounds { get { Mesh m = UsedMesh; return m != null ? BoxBounds(m.bounds.center, m.bounds.size) : base.bounds; } }
-
-        internal override bool IntersectRay(Vector3 origin, Vector3 direction, out RaycastHit hit)
-        {
-            hit = default(RaycastHit);
-            Mesh m = UsedMesh;
-            return m != null && IntersectBox(m.bounds.center, m.bounds.size, origin, direction, out hit);
-        }
-    }
-
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-        public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     /// <summary>Background work such as Application.LoadLevelAsync; yield it to wait until isDone.</summary>

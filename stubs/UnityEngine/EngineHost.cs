@@ -49,14 +49,6 @@ namespace UnityEngine
         /// <summary>One frame of frameTime.</summary>
         public static void Step() { Engine.Step(frameTime); }
 
-        public static void Step(int frames)
-        {
-            for (int i = 0; i < frames; i++) Step();
-        }
-
-        /// <summary>Steps frames until that much unscaled time has passed.</summary>
-        public static void Run(float seconds) { Step((int)Math.Ceiling(seconds / frameTime - 1e-4)); }
-
         /// <summary>Screen coordinates, counted from the bottom left.</summary>
         public static void SetMousePosition(float x, float y) { Input.SetMousePosition(x, y); }
 

@@ -6,18 +6,14 @@ namespace UnityEngine
     {
         /// <summary>Rectangle on the screen in pixels, bottom-left origin.</summary>
         public virtual Rect GetScreenRect() => new Rect(0f, 0f, 0f, 0f);
-        public Rect GetScreenRect(Camera camera) => GetScreenRect();
 
         public bool HitTest(Vector3 screenPosition) => GetScreenRect().Contains(screenPosition);
-        public bool HitTest(Vector3 screenPosition, Camera camera) => HitTest(screenPosition);
     }
 
     public class GUITexture : GUIElement
     {
-        public Texture texture;
         public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset;
-        public int border;
 
         /// <summary>x = position.x*Screen.width + pixelInset.x (same for y); size = localScale*screen + inset size.</summary>
         public override Rect GetScreenRect()
@@ -33,14 +29,8 @@ namespace UnityEngine
         public string text = "";
         public Vector2 pixelOffset;
         public TextAnchor anchor = TextAnchor.UpperLeft;
-        public TextAlignment alignment = TextAlignment.Left;
-        public Font font;
         public int fontSize;
-        public FontStyle fontStyle;
-        public float lineSpacing = 1f, tabSize = 4f;
-        public bool richText = true;
-        public Color color = Color.white;
-        public Material material;
+        public float lineSpacing = 1f;
 
         /// <summary>Estimated text box: each character fontSize*0.5 wide (a tab four), lines fontSize*1.2 high (fontSize 0 is 16).</summary>
         public override Rect GetScreenRect()

@@ -27,8 +27,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return !buttons[button] && previousButtons[button]; }
 
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
 
         /// <summary>"Mouse X"/"Mouse Y": the mouse movement since the last frame * 0.1; other axes are 0 (no joystick or keyboard axes here).</summary>
         public static float GetAxis(string axisName)
@@ -40,7 +38,6 @@ namespace UnityEngine
 
         public static int touchCount { get { return frameTouches.Count; } }
         public static Touch GetTouch(int index) { return frameTouches[index]; }
-        public static Touch[] touches { get { return frameTouches.ToArray(); } }
 
         public static Vector3 acceleration { get { return hostAcceleration; } }
 

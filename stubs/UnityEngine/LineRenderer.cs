@@ -5,13 +5,9 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = new Vector3[2];
-        public bool useWorldSpace = true;
-        public float startWidth = 1f, endWidth = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
 
         /// <summary>Number of points (layouts may set it; the engine's default is 2).</summary>
         public int vertexCount { get { return m_Positions.Length; } set { SetVertexCount(value); } }
-        public Vector3[] positions => (Vector3[])m_Positions.Clone();
 
         public void SetVertexCount(int count)
         {
@@ -33,7 +29,5 @@ namespace UnityEngine
         }
 
         public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public int renderQueue = 2000;
 
         public Material() { name = "New Material"; }
-        public Material(Shader shader) : this() { this.shader = shader; }
         public Material(Material source)
         {
             name = source.name;
@@ -44,29 +43,9 @@ namespace UnityEngine
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_Offsets[propertyName] = offset; }
         public Vector2 GetTextureScale(string propertyName) => m_Scales.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.one;
         public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[propertyName] = scale; }
-        public float GetFloat(string propertyName) => m_Floats.TryGetValue(propertyName, out float f) ? f : 0f;
-        public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-        public bool HasProperty(string propertyName) => m_Colors.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            m_Colors = new Dictionary<string, Color>(mat.m_Colors);
-            m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
-            m_Offsets = new Dictionary<string, Vector2>(mat.m_Offsets);
-            m_Scales = new Dictionary<string, Vector2>(mat.m_Scales);
-            m_Floats = new Dictionary<string, float>(mat.m_Floats);
-        }
     }
 
     public class Shader : Object
     {
-        static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-
-        /// <summary>Any name is found (there is no renderer to check it against).</summary>
-        public static Shader Find(string name)
-        {
-            if (!s_Shaders.TryGetValue(name, out Shader s)) s_Shaders[name] = s = new Shader { name = name };
-            return s;
-        }
-        public bool isSupported => true;
     }
 }

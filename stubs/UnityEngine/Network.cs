@@ -5,17 +5,11 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
-    public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
+    public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2 }
     public enum NetworkConnectionError
     {
-        NoError = 0, RSAPublicKeyMismatch = 21, InvalidPassword = 23, ConnectionFailed = 15, TooManyConnectedPlayers = 18,
-        ConnectionBanned = 22, AlreadyConnectedToServer = 16, AlreadyConnectedToAnotherServer = -1, CreateSocketOrThreadFailure = -2,
-        IncorrectParameters = -3, EmptyConnectTarget = -4, InternalDirectConnectFailed = -5, NATTargetNotConnected = 69,
-        NATTargetConnectionLost = 71, NATPunchthroughFailed = 73
+        NoError = 0, AlreadyConnectedToServer = 16, EmptyConnectTarget = -4
     }
-    public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-    public enum NetworkStateSynchronization { Off = 0, ReliableDeltaCompressed = 1, Unreliable = 2 }
 
     /// <summary>Marks a method a remote peer may call by name.</summary>
     [AttributeUsage(AttributeTargets.Method)]
@@ -28,21 +22,11 @@ namespace UnityEngine
         internal int m_Port;
         public string ipAddress => m_Ip ?? "127.0.0.1";
         public int port => m_Port;
-        public string externalIP => ipAddress;
-        public int externalPort => m_Port;
         public override string ToString() => "0";
-    }
-
-    public struct NetworkViewID
-    {
-        public static NetworkViewID unassigned => default(NetworkViewID);
     }
 
     public struct NetworkMessageInfo
     {
-        public double timestamp => Time.realtimeSinceStartup;
-        public NetworkPlayer sender => Network.player;
-        public NetworkView networkView => null;
     }
 
     /// <summary>No sockets: InitializeServer and Connect change peerType at once and send the engine's
@@ -54,15 +38,8 @@ namespace UnityEngine
         static readonly List<NetworkPlayer> s_Connections = new List<NetworkPlayer>();
 
         public static NetworkPeerType peerType => s_PeerType;
-        public static bool isServer => s_PeerType == NetworkPeerType.Server;
-        public static bool isClient => s_PeerType == NetworkPeerType.Client;
         public static NetworkPlayer player => new NetworkPlayer { m_Ip = "127.0.0.1", m_Port = s_Port };
-        public static NetworkPlayer[] connections => s_Connections.ToArray();
         public static int maxConnections { get; set; }
-        public static bool isMessageQueueRunning { get; set; } = true;
-        public static float sendRate { get; set; } = 15f;
-        public static double time => Time.realtimeSinceStartup;
-        public static string incomingPassword { get; set; } = "";
 
         public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
         {
@@ -75,9 +52,6 @@ namespace UnityEngine
             return NetworkConnectionError.NoError;
         }
 
-        public static NetworkConnectionError InitializeServer(int connections, int listenPort)
-            => InitializeServer(connections, listenPort, false);
-
         public static NetworkConnectionError Connect(string IP, int remotePort)
         {
             if (string.IsNullOrEmpty(IP)) return NetworkConnectionError.EmptyConnectTarget;
@@ -88,22 +62,6 @@ namespace UnityEngine
             SendToAll("OnConnectedToServer");
             return NetworkConnectionError.NoError;
         }
-
-        public static NetworkConnectionError Connect(string IP, int remotePort, string password) => Connect(IP, remotePort);
-
-        public static void Disconnect() { Disconnect(200); }
-        public static void Disconnect(int timeout)
-        {
-            if (s_PeerType == NetworkPeerType.Disconnected) return;
-            s_PeerType = NetworkPeerType.Disconnected;
-            s_Connections.Clear();
-            EngineHost.Log("Network.Disconnect");
-            SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
-        }
-
-        public static void SetSendingEnabled(int group, bool enabled) { }
-        public static void RemoveRPCs(NetworkPlayer playerToRemove) { }
-        public static void DestroyPlayerObjects(NetworkPlayer playerToDestroy) { }
 
         /// <summary>For the host and tests: an RPC arriving from the remote peer. Calls the [RPC] method of
         /// that name (any access level) on every script of every active object that has it. Returns the number of calls.</summary>
@@ -168,24 +126,5 @@ namespace UnityEngine
     /// <summary>Sends RPCs: logged; for All/AllBuffered the local [RPC] method is called too.</summary>
     public class NetworkView : Behaviour
     {
-        public NetworkStateSynchronization stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
-        public Component observed;
-        public int group;
-        public NetworkViewID viewID;
-        public bool isMine => true;
-        public NetworkPlayer owner => Network.player;
-
-        public void RPC(string name, RPCMode mode, params object[] args)
-        {
-            EngineHost.Log("NetworkView.RPC " + name + " (" + mode + ")" + (args != null && args.Length > 0 ? ": " + string.Join(", ", Array.ConvertAll(args, a => a == null ? "null" : a.ToString())) : ""));
-            if (mode == RPCMode.All || mode == RPCMode.AllBuffered)
-                foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
-                    Network.InvokeRPC(mb, name, args);
-        }
-
-        public void RPC(string name, NetworkPlayer target, params object[] args)
-        {
-            EngineHost.Log("NetworkView.RPC " + name + " (to player " + target.ipAddress + ")");
-        }
     }
 }

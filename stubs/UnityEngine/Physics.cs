@@ -7,17 +7,11 @@ namespace UnityEngine
     /// <summary>Ray and line queries against the active, enabled colliders (no dynamics).</summary>
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;   // every layer but 2 (Ignore Raycast)
-        public const int AllLayers = -1;
-        public const int kIgnoreRaycastLayer = 4, kDefaultRaycastLayers = -5, kAllLayers = -1;
 
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         internal static void ResetState() { gravity = new Vector3(0f, -9.81f, 0f); }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
@@ -28,20 +22,8 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, distance, layerMask); }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
-
-        public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Cast(ray.origin, ray.direction, distance, layerMask, false);
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Cast(origin, direction, distance, layerMask, false);
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        { RaycastHit h; return Linecast(start, end, out h, layerMask); }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {

@@ -13,11 +13,7 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         /// <summary>On a box: 0..1 across the face that was hit; zero elsewhere.</summary>
         public Vector2 textureCoord => m_TextureCoord;
-        public Vector2 textureCoord2 => m_TextureCoord;
-        public int triangleIndex => -1;
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in of the game engine (UnityEngine) for running the scripts without the engine.
 namespace UnityEngine
 {
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+    public enum FogMode { ExponentialSquared = 3 }
 
     /// <summary>Scene render settings as plain state. A layout may add it as a component to set the values
     /// (e.g. "RenderSettings : RenderSettings(fogValue=true, fogDensityValue=0.02)"); the statics are shared.</summary>
@@ -19,9 +19,6 @@ namespace UnityEngine
         // Instance setters for layouts (which set instance members).
         public bool fogValue { get { return fog; } set { fog = value; } }
         public float fogDensityValue { get { return fogDensity; } set { fogDensity = value; } }
-        public Color fogColorValue { get { return fogColor; } set { fogColor = value; } }
-        public FogMode fogModeValue { get { return fogMode; } set { fogMode = value; } }
-        public Color ambientLightValue { get { return ambientLight; } set { ambientLight = value; } }
 
         internal static void ResetState()
         {

@@ -7,22 +7,13 @@ namespace UnityEngine
         bool m_Enabled = true;
         // Never changed in place (Instantiate copies the reference): always replaced by a new array.
         Material[] m_Materials;
-        public bool castShadows = true, receiveShadows = true;
-        public int lightmapIndex = -1;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
             get { Material[] m = EnsureMaterials(); return m.Length > 0 ? m[0] : null; }
             set { Material[] m = (Material[])EnsureMaterials().Clone(); if (m.Length == 0) m = new Material[1]; m[0] = value; m_Materials = m; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])EnsureMaterials().Clone(); }
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
         /// <summary>This renderer's own copy of the first material (made on first use).</summary>
@@ -38,20 +29,6 @@ namespace UnityEngine
                 return copy;
             }
             set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                Material[] m = EnsureMaterials();
-                Material[] n = (Material[])m.Clone();
-                for (int i = 0; i < n.Length; i++)
-                    if (n[i] == null || n[i].instanceOwner != this) n[i] = MakeInstance(n[i]);
-                m_Materials = n;
-                return (Material[])n.Clone();
-            }
-            set { sharedMaterials = value; }
         }
 
         Material MakeInstance(Material source)
@@ -90,14 +67,4 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh;
-        public Transform[] bones;
-        public Transform rootBone;
-        public Bounds localBounds;
-        public bool updateWhenOffscreen;
-        public override Bounds bounds => sharedMesh != null ? WorldBounds(sharedMesh.bounds) : base.bounds;
-    }
 }
