@@ -16,7 +16,7 @@ namespace UnityEngine
         public float maxDistance = 500f;
 
         // Play state is not copied by Instantiate.
-        [System.NonSerialized] bool m_Playing, m_Paused;
+        [System.NonSerialized] bool m_Playing;
         [System.NonSerialized] float m_StartRealtime;   // realtime at which time 0 of the clip played
 
         float Now => Time.realtimeSinceStartup;
@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Playing || m_Paused) return false;
+                if (!m_Playing) return false;
                 if (!CanPlay || clip == null) { m_Playing = false; return false; }
                 if (!loop && Now - m_StartRealtime >= ClipSeconds) { m_Playing = false; return false; }
                 return true;
@@ -40,11 +40,10 @@ namespace UnityEngine
         {
             if (!CanPlay || clip == null) return;
             m_Playing = true;
-            m_Paused = false;
             m_StartRealtime = Now + delay;
         }
 
-        public void Stop() { m_Playing = false; m_Paused = false; }
+        public void Stop() { m_Playing = false; }
 
         /// <summary>The object became active or the source was enabled: plays when playOnAwake is set
         /// (called by the object model).</summary>
