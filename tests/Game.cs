@@ -51,6 +51,27 @@ static class Game
 
     public static T Any<T>() where T : UnityEngine.Object => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 
+    /// <summary>A field of the object at any access level, also on its base classes.</summary>
+    public static object Field(object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f != null) return f.GetValue(o);
+        }
+        return null;
+    }
+
+    /// <summary>Runs tenths of a second until the game is there.</summary>
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; !done(); i++)
+        {
+            Assert.True(i < 150, "waited 15 s");
+            Wait(0.1f);
+        }
+    }
+
     /// <summary>No script threw.</summary>
     public static void NoErrors() => Assert.DoesNotContain(log, l => l.Contains("Exception"));
 }

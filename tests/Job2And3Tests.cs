@@ -1,21 +1,10 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 2 and 3: the handedness question and the how-to-shoot tutorial of a first run.</summary>
 public class Job2And3Tests
 {
-    static object Field(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-            if (f != null) return f.GetValue(o);
-        }
-        return null;
-    }
-
     static GameObject PlayerBow() => Game.Any<OverviewCameraScript>().playerPositionScript.archer.bowGO;
 
     [Fact]
@@ -26,10 +15,10 @@ public class Job2And3Tests
         var menu = Game.Any<LeftRightMenu>();
         var boards = menu.GetComponentsInChildren<CommandMenuBoard>();
         // Sliding in, the command boards still folded on their hinges: not ready yet.
-        Assert.Equal("SlidingIn", Field(menu, "state").ToString());
+        Assert.Equal("SlidingIn", Game.Field(menu, "state").ToString());
         Assert.All(boards, b => Assert.NotEqual(0f, b.angle));
         Game.Wait(2.5f);
-        Assert.Equal("Shown", Field(menu, "state").ToString());
+        Assert.Equal("Shown", Game.Field(menu, "state").ToString());
         Assert.All(boards, b => Assert.Equal(0f, b.angle));
         Assert.Equal(new[] { "Are you left- or right-handed?", "Left-handed", "Right-handed" }, Game.Texts());
 
@@ -46,7 +35,7 @@ public class Job2And3Tests
         Game.Wait(3);
         Assert.Null(Game.Any<LeftRightMenu>());
         Assert.Contains("Ok", Game.Texts());
-        Assert.Equal("ShootingL1", ((Material)Field(Game.Any<VideoMenuBoard>(), "videoMaterial")).mainTexture.name);
+        Assert.Equal("ShootingL1", ((Material)Game.Field(Game.Any<VideoMenuBoard>(), "videoMaterial")).mainTexture.name);
         Assert.True(PlayerBow().transform.Find("BowLeft").gameObject.activeSelf);
         Game.NoErrors();
     }
@@ -57,11 +46,11 @@ public class Job2And3Tests
         Game.Start("TargetRange", RuntimePlatform.WindowsPlayer);
         Game.Do("wait 3", "click Right-handed", "wait 2");
         var video = Game.Any<VideoMenuBoard>();
-        var material = (Material)Field(video, "videoMaterial");
+        var material = (Material)Game.Field(video, "videoMaterial");
         // Shooting3 is 256 x 512 (8 rows of 4 frames), Shooting2 and Shooting1 256 x 256.
-        Assert.Equal(64, Field(video, "totalNumberOfFrames"));
-        int frame = (int)Field(video, "videoFrameIndex");
-        while ((int)Field(video, "videoFrameIndex") == frame) EngineHost.Step();
+        Assert.Equal(64, Game.Field(video, "totalNumberOfFrames"));
+        int frame = (int)Game.Field(video, "videoFrameIndex");
+        while ((int)Game.Field(video, "videoFrameIndex") == frame) EngineHost.Step();
         frame++;
         Assert.Equal("Shooting3", material.mainTexture.name);
         // The screen's aspect (0.081 / 0.144) cuts a middle band of each square frame.
@@ -69,9 +58,9 @@ public class Job2And3Tests
         Assert.Equal(1 - (1 - 0.4375f * 0.5f + frame / 4) / 8f, material.mainTextureOffset.y, 4);
         Assert.Equal(new Vector2(0.25f, 0.5625f / 8), material.mainTextureScale);
         Game.Wait(0.1f);
-        Assert.Equal(frame, (int)Field(video, "videoFrameIndex"));
+        Assert.Equal(frame, (int)Game.Field(video, "videoFrameIndex"));
         Game.Wait(0.05f);
-        Assert.Equal(frame + 1, (int)Field(video, "videoFrameIndex"));
+        Assert.Equal(frame + 1, (int)Game.Field(video, "videoFrameIndex"));
 
         // Through all three clips and round again, a frame each 0.1 s.
         var seen = new System.Collections.Generic.List<string>();

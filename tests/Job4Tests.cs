@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,8 +16,7 @@ public class Job4Tests
         Game.Do("wait 4", "click Near", "wait 1", "click Start", "wait 1", "click 640 360", "wait 3");
     }
 
-    static int ArrowIcons() => ((List<GameObject>)typeof(IngameMenu).GetField("arrowIcons", BindingFlags.NonPublic | BindingFlags.Instance)
-        .GetValue(Singletons.ingameMenu)).Count(icon => icon.activeSelf);
+    static int ArrowIcons() => ((List<GameObject>)Game.Field(Singletons.ingameMenu, "arrowIcons")).Count(icon => icon.activeSelf);
 
     static bool Playing(string path) => GameObject.Find(path).GetComponent<AudioSource>().isPlaying;
 

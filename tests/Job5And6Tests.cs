@@ -7,22 +7,6 @@ using Xunit;
 /// <summary>The main menu of a returning player (job 5) and multiplayer rounds (job 6).</summary>
 public class Job5And6Tests
 {
-    static object Get(object o, string field)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (f != null) return f.GetValue(o);
-        }
-        return null;
-    }
-
-    static void Until(System.Func<bool> done)
-    {
-        for (int i = 0; i < 60 && !done(); i++) Game.Wait(0.2f);
-        Assert.True(done());
-    }
-
     /// <summary>A returning player (hasPlayedAtLeastOnce saved) at the main menu.</summary>
     static MainMenu AtMainMenu(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
     {
@@ -36,14 +20,14 @@ public class Job5And6Tests
         return Singletons.mainMenu;
     }
 
-    static MainMenuBoard Board(MainMenu menu) => (MainMenuBoard)Get(menu, "mainMenuBoard");
+    static MainMenuBoard Board(MainMenu menu) => (MainMenuBoard)Game.Field(menu, "mainMenuBoard");
 
     static Color ButtonColor(MainMenu menu, string button) =>
         Board(menu).transform.Find("RangeFrame/" + button + "/Bolts").renderer.material.color;
 
     static string SongPlaying()
     {
-        var source = ((SoundSource[])Get(Singletons.musicManager, "sources"))[(int)Get(Singletons.musicManager, "activeSourceIndex")];
+        var source = ((SoundSource[])Game.Field(Singletons.musicManager, "sources"))[(int)Game.Field(Singletons.musicManager, "activeSourceIndex")];
         return source.audio.isPlaying ? source.audio.clip.name : null;
     }
 
@@ -54,7 +38,7 @@ public class Job5And6Tests
         Player.PlayerArrowCamReturnedHandler h = () => back = true;
         Singletons.player.OnPlayerArrowCameraReturned += h;
         Game.Do("click " + at);
-        Until(() => back);
+        Game.Until(() => back);
         Singletons.player.OnPlayerArrowCameraReturned -= h;
     }
 
@@ -65,12 +49,12 @@ public class Job5And6Tests
         Assert.StartsWith("MainMenuSong", SongPlaying());
         Assert.Equal(-5.3f + 3.9f, menu.transform.Find("SmallMenuBoard").localPosition.y, 3);
         // Released after kReleaseLeverTime: the horn hangs free and its swing is heard by its speed.
-        var horn = (Rigidbody)Get(menu, "leftHornRigidbody");
+        var horn = (Rigidbody)Game.Field(menu, "leftHornRigidbody");
         Assert.False(horn.isKinematic);
         Assert.Same(menu.transform, horn.transform.parent);
         horn.angularVelocity = new Vector3(-0.75f, 0, 0);
         Game.Wait(0.1f);
-        var swingBack = (SoundSource)Get(menu, "swingBackSound");
+        var swingBack = (SoundSource)Game.Field(menu, "swingBackSound");
         Assert.True(swingBack.isPlaying);
         Assert.Equal(0.5f, swingBack.volume, 3);
 
@@ -90,8 +74,8 @@ public class Job5And6Tests
         Assert.Null(GameObject.Find("Target Near"));
         Assert.False(menu.gameObject.activeSelf);
         var game = Singletons.gameManager;
-        Assert.Equal(2, Get(game, "numberOfPlayers"));
-        Assert.Equal(TargetRangeGame.Range.Far, Get(game, "range"));
+        Assert.Equal(2, Game.Field(game, "numberOfPlayers"));
+        Assert.Equal(TargetRangeGame.Range.Far, Game.Field(game, "range"));
         Assert.Equal(2, ConfigurationManager.Instance.targetRangeRange);
         Assert.StartsWith("TargetRangeSong", SongPlaying());
         Game.NoErrors();
@@ -108,7 +92,7 @@ public class Job5And6Tests
     {
         var board = Board(AtMainMenu());
         var slider = board.transform.Find("PlayerSlider");
-        var edge = (SoundSource)Get(board, "sliderHitEdgeSound");
+        var edge = (SoundSource)Game.Field(board, "sliderHitEdgeSound");
         // Slots 1 to 4 lie 0.6 apart at x 0.9 .. -0.9; the frame reaches 1.1 either side.
         Game.Do("down 2", "move 3");
         Assert.Equal(-0.3f, slider.localPosition.x, 1);
@@ -162,10 +146,10 @@ public class Job5And6Tests
         Game.Do("click Near", "down 1", "move 2", "up", "wait 0.3", "click Start", "wait 3", "click 640 360", "wait 4");
         var game = Singletons.gameManager;
         var ingame = Singletons.ingameMenu;
-        var nextTurnMenu = (Menu)Get(game, "nextTurnMenu");
-        var turnSlider = ((GameObject)Get(ingame, "multiPlayerSlider")).transform;
-        var dividers = (List<GameObject>)Get(ingame, "horizontalDividers");
-        var totals = ((List<GameObject>)Get(ingame, "multiPlayerScoreTexts")).Select(t => t.GetComponent<TextMesh>()).ToList();
+        var nextTurnMenu = (Menu)Game.Field(game, "nextTurnMenu");
+        var turnSlider = ((GameObject)Game.Field(ingame, "multiPlayerSlider")).transform;
+        var dividers = (List<GameObject>)Game.Field(ingame, "horizontalDividers");
+        var totals = ((List<GameObject>)Game.Field(ingame, "multiPlayerScoreTexts")).Select(t => t.GetComponent<TextMesh>()).ToList();
         Assert.Equal(new[] { true, false, false }, dividers.Select(d => d.activeSelf));
         Assert.Equal(new[] { true, true, false, false }, totals.Select(t => t.gameObject.activeSelf));
         Assert.Equal(ingame.colorPlayer1, totals[0].color);
@@ -187,17 +171,17 @@ public class Job5And6Tests
                     Assert.Equal(new[] { false, true, arrow == 0 }, new[] { "TopArrow", "MidArrow", "BottomArrow" }.Select(n => turnSlider.Find(n).gameObject.activeSelf));
             }
             if (turn == 5) break;
-            Until(() => nextTurnMenu.isInteractionAllowed);
+            Game.Until(() => nextTurnMenu.isInteractionAllowed);
             var texts = Game.Texts();
             Assert.Contains("Round " + (1 + (turn + 1) / 2) + " of 3", texts);
             Assert.Contains(colours[player] + " scored " + (turn == 3 ? totals[1].text : "0") + " points. Next up: " + colours[1 - player], texts);
             Game.Do("click Ok");
-            Until(() => !Singletons.guiManager.areControlsFrozen);
+            Game.Until(() => !Singletons.guiManager.areControlsFrozen);
         }
         int blue = int.Parse(totals[1].text);
         Assert.True(blue > 0);
         Assert.Equal("0", totals[0].text);
-        Until(() => Game.Texts().Contains("Play again"));
+        Game.Until(() => Game.Texts().Contains("Play again"));
         Assert.Contains("Blue wins!", Game.Texts());
         Assert.Contains("Green   0   Blue   " + blue, Game.Texts());
         Game.NoErrors();
@@ -209,7 +193,7 @@ public class Job5And6Tests
         AtMainMenu();
         Game.Do("down 1", "move 3", "up", "click Start", "wait 3");
         var game = Singletons.gameManager;
-        var players = (List<TargetRangePlayer>)Get(game, "players");
+        var players = (List<TargetRangePlayer>)Game.Field(game, "players");
         var result = typeof(TargetRangeGame).GetMethod("ShowMultiPlayerResultMenu", BindingFlags.NonPublic | BindingFlags.Instance);
         foreach (var (scores, title) in new[] { (new[] { 7, 5, 7 }, "It's a tie!"), (new[] { 5, 5, 7 }, "Red wins!"), (new[] { 7, 5, 5 }, "Green wins!") })
         {

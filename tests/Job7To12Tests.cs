@@ -28,29 +28,19 @@ public class Job7To12Tests
         Ready<MainMenu>();
     }
 
-    /// <summary>Runs tenths of a second until the game is there.</summary>
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; !done(); i++)
-        {
-            Assert.True(i < 150, "waited 15 s");
-            Game.Wait(0.1f);
-        }
-    }
-
     /// <summary>The controls are free and the in-game menu is there (the camera is back from any arrow).</summary>
     static bool Playing() => !Singletons.guiManager.areControlsFrozen && GameObject.Find("PauseButton");
 
     /// <summary>Waits until the menu takes taps.</summary>
-    static void Ready<T>() where T : Menu => Until(() => Game.Any<T>() && Game.Any<T>().isInteractionAllowed);
+    static void Ready<T>() where T : Menu => Game.Until(() => Game.Any<T>() && Game.Any<T>().isInteractionAllowed);
 
     /// <summary>Pushes the start board, cancels the flyover and waits for the zoom to the archer.</summary>
     static void Play()
     {
         Game.Do("click StartBoard");
-        Until(() => Camera.main.name == "Camera 1");
+        Game.Until(() => Camera.main.name == "Camera 1");
         Game.Do("click 640 360");
-        Until(Playing);
+        Game.Until(Playing);
     }
 
     /// <summary>Taps a visible text with finger 0, as on a phone.</summary>
@@ -93,7 +83,7 @@ public class Job7To12Tests
         Assert.True(y > 20);
         Assert.Equal(y * 0.0005f, RenderSettings.fogDensity, 3);        // the flyover's height thickens the fog
         Game.Do("click 640 360");
-        Until(Playing);
+        Game.Until(Playing);
         Assert.Equal(0.005f, RenderSettings.fogDensity, 5);             // the level's own fog at the archer
 
         var game = Game.Any<TargetRangeGame>();
@@ -102,7 +92,7 @@ public class Job7To12Tests
         var arrow = UnityEngine.Object.FindObjectsOfType(typeof(ArrowControls)).Cast<ArrowControls>().Single(a => a.State == ArrowControls.EState.Flying);
         Assert.True(arrow.transform.position.x < -0.05f);               // drifts with the wind, across the range
 
-        Until(Playing);
+        Game.Until(Playing);
         Game.Do("click PauseButton");
         Ready<PauseMenu>();
         Game.Do("click Restart", "wait 6");
@@ -119,7 +109,7 @@ public class Job7To12Tests
         Game.Restart();                                                 // the range stays chosen, the tip is not shown again
         Ready<MainMenu>();
         Game.Do("click StartBoard");
-        Until(() => Camera.main.name == "Camera 1");
+        Game.Until(() => Camera.main.name == "Camera 1");
         Assert.Null(Game.Any<LevelTipMenu>());
         Assert.True(GameObject.Find("WeatherVane"));
         Game.NoErrors();
@@ -133,11 +123,11 @@ public class Job7To12Tests
         Play();
         ConfigurationManager.Instance.vibrate = true;                   // as saved on a phone
         Game.Do("click Target Near");
-        Until(() => Game.log.Any(l => l.StartsWith("Target hit")));
+        Game.Until(() => Game.log.Any(l => l.StartsWith("Target hit")));
         Assert.DoesNotContain(Vibrated, Game.log);
         Game.Wait(0.1f);
         Assert.Contains(Vibrated, Game.log);                            // 0.1 s after the hit
-        Until(Playing);
+        Game.Until(Playing);
         Assert.Equal(new[] { "11!", "11" }, Game.Texts());              // the floating score and the in-game score
         Game.Do("click PauseButton");
         Ready<PauseMenu>();
@@ -212,9 +202,9 @@ public class Job7To12Tests
     {
         AtMainMenu(Android);
         Tap("Start");
-        Until(() => Camera.main.name == "Camera 1");
+        Game.Until(() => Camera.main.name == "Camera 1");
         Game.Do("finger 0 down 640 360", "finger 0 up 640 360");
-        Until(Playing);
+        Game.Until(Playing);
         TapObject("SettingsButton");
         Ready<SettingsMenu>();
         Assert.Equal(new[] { "Settings", "Vibration off", "Sound on", "Music on", "Right-handed", "Resume" }, Game.Texts());
@@ -222,7 +212,7 @@ public class Job7To12Tests
         Game.Wait(0.6f);
         Assert.True(ConfigurationManager.Instance.vibrate);
         Tap("Resume");
-        Until(Playing);
+        Game.Until(Playing);
         Game.Do("key Escape");
         Ready<PauseMenu>();
         Assert.Equal(new[] { "Pause", "Restart", "Main menu", "Quit", "Resume" }, Game.Texts());
@@ -270,14 +260,14 @@ public class Job7To12Tests
         var c = ConfigurationManager.Instance;
         c.sound = false;
         c.SendOnConfigurationChangedEvent();
-        Until(Playing);
+        Game.Until(Playing);
         var press = GameObject.Find("Ingame Menu(Clone)/MenuSlider/MenuSounds/ButtonPress").GetComponent<AudioSource>();
         Game.Do("click PauseButton");
         Assert.False(press.isPlaying);
         Assert.Equal("TargetRangeSongNoBirds", Songs());                // the music plays on
         Ready<PauseMenu>();
         Game.Do("click Resume");
-        Until(Playing);
+        Game.Until(Playing);
         c.sound = true;
         c.SendOnConfigurationChangedEvent();
         Game.Do("click PauseButton");
