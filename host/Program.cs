@@ -15,7 +15,7 @@ public static class Program
         "            [--data DIR] [--screen WxH]\n" +
         "commands (one a line on standard input): wait SECONDS | down X Y|NAME | move X Y|NAME | up |\n" +
         "  click X Y|NAME | rightclick | key KEYNAME | type TEXT | finger ID down|move|up X Y | tilt X Y Z |\n" +
-        "  where NAME | look | quit";
+        "  send OBJECT MESSAGE TEXT | rpc NAME NUMBER|true|false | where NAME | look | quit";
 
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     static bool quit;
@@ -127,13 +127,27 @@ public static class Program
                 EngineHost.SetAcceleration(new Vector3(Num(a[0], "tilt X"), Num(a[1], "tilt Y"), Num(a[2], "tilt Z")));
                 Frames(1);
                 break;
+            case "send":
+                string[] m = rest.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (m.Length != 3) throw new ArgumentException("send OBJECT MESSAGE TEXT");
+                GameObject receiver = GameObject.Find(m[0]);
+                if (!receiver) throw new ArgumentException("no object named '" + m[0] + "'");
+                receiver.SendMessage(m[1], m[2].Trim());
+                Frames(1);
+                break;
+            case "rpc":
+                if (a.Length != 2) throw new ArgumentException("rpc NAME NUMBER|true|false");
+                object value = bool.TryParse(a[1], out bool check) ? check : Num(a[1], "rpc value");
+                Console.WriteLine(a[0] + ": taken by " + Network.ReceiveRPC(a[0], value) + " script(s)");
+                Frames(1);
+                break;
             case "where":
                 Vector3 p = Point(rest, cmd);
                 Console.WriteLine(Unquote(rest) + ": " + Fmt(p.x) + " " + Fmt(p.y));
                 break;
             case "look": Look(); break;
             case "quit": quit = true; break;
-            default: throw new ArgumentException("unknown command '" + cmd + "' (wait, down, move, up, click, rightclick, key, type, finger, tilt, where, look, quit)");
+            default: throw new ArgumentException("unknown command '" + cmd + "' (wait, down, move, up, click, rightclick, key, type, finger, tilt, send, rpc, where, look, quit)");
         }
     }
 
@@ -152,7 +166,7 @@ public static class Program
         EngineHost.SetMousePosition(p.x, p.y);
     }
 
-    /// <summary>"X Y" as given, or the screen point of the object NAME.</summary>
+    /// <summary>"X Y" as given, or the centre of the GUI button or text field NAME, or the screen point of the object NAME.</summary>
     static Vector3 Point(string rest, string cmd)
     {
         string[] a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -163,6 +177,8 @@ public static class Program
         var objects = UObject.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g && g.activeInHierarchy).ToList();
         foreach (StringComparison cmp in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
         {
+            foreach (var gui in EngineHost.guiRects)
+                if (string.Equals(gui.Key, name, cmp)) return new Vector3(gui.Value.center.x, Screen.height - gui.Value.center.y, 0);
             var matches = objects.Where(g => string.Equals(g.name, name, cmp)
                 || (g.GetComponent<TextMesh>() is TextMesh tm && string.Equals(Flat(tm.text), name, cmp))).ToList();
             if (matches.Count == 0) continue;
@@ -207,7 +223,7 @@ public static class Program
         foreach (string line in OnScreen()) Console.WriteLine("  " + line);
     }
 
-    /// <summary>What `look` prints: visible texts top to bottom, GUI texts, enabled cameras.</summary>
+    /// <summary>What `look` prints: visible texts top to bottom, GUI texts, the fog, enabled cameras.</summary>
     public static List<string> OnScreen()
     {
         var lines = new List<string>();
@@ -223,6 +239,7 @@ public static class Program
             lines.Add("text: " + t.text + "  (" + Fmt(t.at.x) + " " + Fmt(t.at.y) + ")");
         foreach (string g in EngineHost.guiTexts ?? new List<string>())
             lines.Add("gui: " + Flat(g));
+        lines.Add("fog: " + (RenderSettings.fog ? "on" : "off"));
         lines.Add("cameras: " + string.Join(", ", Cameras().OrderBy(c => c.depth).Select(c => c.name)));
         return lines;
     }

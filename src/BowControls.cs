@@ -621,8 +621,8 @@ public class BowControls : MonoBehaviour
             if (bowReleased || arrowReleased)
             {
                 // In the editor, a release always shoots, even when the draw or heading fails the
-                // shooting checks. So does a click shot, whose arrow sits at the camera, undrawn.
-                if (playerControls.IsStartingPosition && (IsValidShootingPosition() || Application.isEditor || isEditorTargetShot))
+                // shooting checks.
+                if (playerControls.IsStartingPosition && (IsValidShootingPosition() || Application.isEditor))
                 {
                     Shoot ();
                 }

@@ -88,6 +88,7 @@ public class Menu : MonoBehaviour, IMenuParent
     }
 
     private CenteredLookController parallaxController;
+    private ConnectionGUI networkManager;
 
     private Transform transform;
     private Vector3 hiddenPosition;
@@ -452,7 +453,7 @@ public class Menu : MonoBehaviour, IMenuParent
         parallaxController = transform.Find("CameraPivot").GetComponent<CenteredLookController>();
 		if ( Application.isWebPlayer )
 	    	parallaxController.maximumAngle = 2.5f;
-        ConnectionGUI networkManager = Singletons.networkManager;
+        networkManager = Singletons.networkManager;
         if (networkManager)
         {
             networkManager.onSlider1Changed += OnNetworkSlider1;
@@ -570,6 +571,15 @@ public class Menu : MonoBehaviour, IMenuParent
 
     private void OnNetworkSlider3(float sliderValue) {
         parallaxController.angleSmoothness = sliderValue;
+    }
+
+    void OnDestroy() {
+        if (networkManager)
+        {
+            networkManager.onSlider1Changed -= OnNetworkSlider1;
+            networkManager.onSlider2Changed -= OnNetworkSlider2;
+            networkManager.onSlider3Changed -= OnNetworkSlider3;
+        }
     }
 
     public void OnOptionChosen(Command eCommand) {

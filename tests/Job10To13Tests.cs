@@ -12,7 +12,7 @@ public class Job10To13Tests
     static bool Shows(string line) => Program.OnScreen().Contains(line);
 
     /// <summary>A drawn shot at the near target as the web player's view sees it.</summary>
-    static void DragShot() => Game.Do("down 640 360", "move 640 355", "move 640 130", "wait 0.3", "up");
+    static void DragShot() => Game.Do("down 640 570", "move 640 562", "move 640 320", "wait 0.3", "up");
 
     /// <summary>Click-shots (editor) or drawn shots (web player) at the near target, each watched back.</summary>
     static void Shoot(int arrows, bool drag)
@@ -119,11 +119,13 @@ public class Job10To13Tests
     {
         Game.Start(platform: Web);
         Game.Wait(1);
-        GameObject.Find("Kongregate").SendMessage("OnKongregateAPILoaded", "4711|archer");
+        ConfigurationManager.Instance.targetRangeShortScore = 20;   // the old best, set before the page answers
+        Game.Do("send Kongregate OnKongregateAPILoaded 4711|archer");
         Assert.Contains("Kongregate authenticated. User id: 4711 username: archer", Game.log);
         Game.Do("wait 2", "click 640 360", "wait 3");
         Shoot(9, true);
         int best = ConfigurationManager.Instance.targetRangeShortScore;
+        Assert.True(best > 20);
         Assert.Equal(new[] { "Application.ExternalCall: kongregate.stats.submit(Short Range, " + best + ")" },
             Game.log.Where(l => l.StartsWith("Application.ExternalCall")));
         Game.NoErrors();

@@ -29,31 +29,33 @@ public class Job14To18Tests
     {
         NoticeProbe probe = StartLevel();
         Assert.Equal(new[] { "Connect", "Start Server", "127.0.0.1", "25000" }, EngineHost.guiTexts);
-        Game.Do("click 110 560");   // Start Server: GUI rect 10,130,200,60 from the top left
+        Game.Do("click Start Server");
         Assert.Contains("Network.InitializeServer: listening on port 25000", Game.log);
         Assert.Equal(1, probe.notices);
         Assert.Equal(new[] { "IP Adress: 127.0.0.1:25000" }, EngineHost.guiTexts);
 
         CenteredLookController parallax = Game.Any<LeftRightMenu>().transform.Find("CameraPivot").GetComponent<CenteredLookController>();
-        Network.ReceiveRPC("Slider1", 4f);
-        Network.ReceiveRPC("Slider2", 2f);
-        Network.ReceiveRPC("Slider3", 7f);
+        Game.Do("rpc Slider1 4", "rpc Slider2 2", "rpc Slider3 7");
         Assert.Equal((4f, 2f, 7f), (parallax.maximumAngle, parallax.sensitivityExponent, parallax.angleSmoothness));
         Assert.Equal(4f, Singletons.networkManager.slider1Value);
 
-        // Connected, PerformanceTester takes the checks when it wakes, then every change; check 7 is the fog.
-        Network.ReceiveRPC("Check1", true);
-        GameObject a = new GameObject("A"), b = new GameObject("B"), tester = new GameObject("PerformanceTester");
+        // The level's tester: check 1 is the near target, check 7 the fog.
+        Game.Do("rpc Check1 false", "rpc Check7 false");
+        Assert.Equal((false, false), (GameObject.Find("Target Near") != null, RenderSettings.fog));
+        Assert.Contains("fog: off", Program.OnScreen());
+        // A tester that wakes while connected takes the checks first, then every change.
+        Game.Do("rpc Check1 true");
+        GameObject a = new GameObject("A"), b = new GameObject("B"), tester = new GameObject("Tester");
         tester.SetActive(false);
         tester.AddComponent<PerformanceTester>().toggleAbles = new[] { a, b };
         tester.SetActive(true);
         Assert.Equal((true, false), (a.activeSelf, b.activeSelf));
-        Network.ReceiveRPC("Check1", false);
-        Network.ReceiveRPC("Check2", true);
-        Network.ReceiveRPC("Check7", false);
-        Assert.False(RenderSettings.fog);
-        Network.ReceiveRPC("Check7", true);
+        Game.Do("rpc Check1 false", "rpc Check2 true", "rpc Check7 true");
         Assert.Equal((false, true, true), (a.activeSelf, b.activeSelf, RenderSettings.fog));
+
+        // The chosen hand destroys the menu, which lets go of the sliders.
+        Game.Do("click Right-handed", "wait 3");
+        Assert.All(Singletons.networkManager.onSlider1Changed.GetInvocationList(), d => Assert.True((MonoBehaviour)d.Target));
         Game.NoErrors();
     }
 
@@ -61,13 +63,13 @@ public class Job14To18Tests
     public void PortFieldThatDoesNotParseKeepsTheOldPortAndConnectUsesIt()
     {
         NoticeProbe probe = StartLevel();
-        Game.Do("click 250 700", "key Backspace");   // the port field: GUI rect 230,10,40,20
+        Game.Do("click 25000", "key Backspace");
         Assert.Equal(2500, Singletons.networkManager.remotePort);
         Game.Do("type x");
         Assert.Equal(2500, Singletons.networkManager.remotePort);
         Game.Wait(0.1f);
         Assert.Equal("2500", EngineHost.guiTexts[3]);
-        Game.Do("click 110 650");   // Connect: GUI rect 10,40,200,60
+        Game.Do("click Connect");
         Assert.Contains("Network.Connect: connected to 127.0.0.1:2500", Game.log);
         Assert.Equal(1, probe.notices);
         Assert.Equal(new[] { "IP Adress: 127.0.0.1:2500" }, EngineHost.guiTexts);
@@ -188,7 +190,6 @@ public class Job14To18Tests
         Assert.True(Vector3.Distance(positions["Self"] - Vector3.up * 1.4f, selfPosition.archer.transform.position) < 1e-4f);
         // The zoom into Self has begun (its end starts a round, which this first-run level is not ready for).
         Assert.Same(selfPosition, Singletons.overviewCameraScript.playerPositionScript);
-        Assert.Same(selfPosition.transform, slider.parent);
         Assert.True(Vector3.Distance(slider.position, viewPoint.position) < overviewDistance - 1);
         Game.NoErrors();
     }

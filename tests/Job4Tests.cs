@@ -48,18 +48,19 @@ public class Job4Tests
     }
 
     [Fact]
-    public void OnTheStandaloneClickAndDragShotsFireAgainAndAgain()
+    public void OnTheStandaloneOnlyADrawnShotFires()
     {
         StartNearRound(RuntimePlatform.WindowsPlayer);
-        Game.Do("click CenterTarget", "wait 3.1", "click CenterTarget", "wait 3.1");
-        Assert.Equal(2, Game.log.Count(l => l.Contains("ring: 11 score:  11")));
-        Assert.Equal(7, ArrowIcons());
+        // A click without a drag is the editor's shot: here the arrow is not drawn and nothing flies.
+        Game.Do("click CenterTarget", "wait 1");
+        Assert.DoesNotContain(Game.log, l => l.Contains("Shoot"));
+        Assert.Equal(9, ArrowIcons());
         // Mouse down at the bullseye, drag down to draw; a right click puts the bow down, a release shoots.
         Game.Do("down CenterTarget", "move 640 300", "rightclick", "up", "wait 0.5");
-        Assert.Equal(2, Game.log.Count(l => l.Contains("Shoot")));
+        Assert.DoesNotContain(Game.log, l => l.Contains("Shoot"));
         Game.Do("down CenterTarget", "move 640 300", "move 640 250", "move 640 200", "move 640 130", "wait 0.3", "up", "wait 0.7");
-        Assert.Equal(3, Game.log.Count(l => l.Contains("ring: 11 score:  11")));
-        Assert.Equal(33, Singletons.player.score);
+        Assert.Equal(1, Game.log.Count(l => l.Contains("ring: 11 score:  11")));
+        Assert.Equal((11, 8), (Singletons.player.score, ArrowIcons()));
         Game.NoErrors();
     }
 

@@ -19,6 +19,9 @@ namespace UnityEngine
         /// <summary>The texts of GUI.Label/Button/TextField drawn in the last frame's OnGUI.</summary>
         public static List<string> guiTexts = new List<string>();
 
+        /// <summary>The rects of the last frame's GUI.Button/TextField by their text, for the host to find them.</summary>
+        public static Dictionary<string, Rect> guiRects = new Dictionary<string, Rect>();
+
         public static void Log(string line) { log?.Invoke(line); }
 
         /// <summary>Destroys every object at once (DontDestroyOnLoad ones too), clears the stand-in's state, sets the
@@ -32,6 +35,7 @@ namespace UnityEngine
             Input.Reset();
             StandInState.ResetRest();
             guiTexts.Clear();
+            guiRects.Clear();
             Application.persistentDataPath = persistentDataPath;
             Application.platform = platform;
             Application.systemLanguage = language;

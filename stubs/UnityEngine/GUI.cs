@@ -11,6 +11,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text)
         {
             EngineHost.guiTexts.Add(text);
+            EngineHost.guiRects[text] = position;
             Vector3 mouse = Input.mousePosition;
             return Input.GetMouseButtonDown(0) && position.Contains(new Vector2(mouse.x, Screen.height - mouse.y));
         }
@@ -25,6 +26,7 @@ namespace UnityEngine
                 foreach (char c in Input.inputString)
                     text = c == '\b' ? (text.Length > 0 ? text.Substring(0, text.Length - 1) : text) : c == '\n' || c == '\r' ? text : text + c;
             EngineHost.guiTexts.Add(text);
+            EngineHost.guiRects[text] = position;
             return text;
         }
 
@@ -37,6 +39,7 @@ namespace UnityEngine
         {
             color = Color.white;
             EngineHost.guiTexts.Clear();
+            EngineHost.guiRects.Clear();
         }
     }
 }

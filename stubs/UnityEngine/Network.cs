@@ -123,7 +123,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Sends RPCs: logged; for All/AllBuffered the local [RPC] method is called too.</summary>
+    /// <summary>An empty component: the level's NetworkManager carries one.</summary>
     public class NetworkView : Behaviour
     {
     }

@@ -1,10 +1,10 @@
 // Stand-in of the game engine (UnityEngine) for running the scripts without the engine.
 namespace UnityEngine
 {
-    /// <summary>Random numbers from one seeded generator (the host may set seed for repeatable runs).</summary>
+    /// <summary>Random numbers from one generator, seeded from the clock at each start (tests set seed to repeat a run).</summary>
     public static class Random
     {
-        static int s_Seed = 12345;
+        static int s_Seed = (int)System.DateTime.Now.Ticks;
         static System.Random s_Rng = new System.Random(s_Seed);
 
         public static int seed
