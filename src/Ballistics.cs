@@ -131,6 +131,10 @@ public class Ballistics
 	
 		Vector3 arrowDirection = ComputeDirectionForStaticTarget(ownPosition, predictedTargetPos, releaseSpeed);
 		
+		if (arrowDirection == Vector3.zero)
+		{ // no solution
+			return Vector3.zero;
+		}
 		
 		float duration = ComputeDuration(ownPosition, predictedTargetPos, arrowDirection, releaseSpeed);
 		
@@ -139,12 +143,12 @@ public class Ballistics
 		
 		Vector3 windCompensatedDirection = (predictedTargetPos-ownPosition) + windOffset;
 		
-		float angle = Mathf.Abs(Vector3.Angle(predictedTargetPos-ownPosition, windCompensatedDirection));
+		float angle = Mathf.Abs(Vector3.Angle(MiscUtilities.GetHorizontalComponent(predictedTargetPos-ownPosition), MiscUtilities.GetHorizontalComponent(windCompensatedDirection)));
 		
 		Vector3 cross = Vector3.Cross(predictedTargetPos-ownPosition, windCompensatedDirection);
 
 		// The sign of the cross product's y decides the turn direction around Y, against the wind,
-		// and the turn uses the full 3D angle between the two vectors.
+		// and the turn uses the angle between the two vectors seen from above.
 		float handedness = (cross.y < 0.0f) ? angle : -angle;
 		
 		Quaternion offset = Quaternion.AngleAxis(handedness, Vector3.up);

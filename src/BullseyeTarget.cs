@@ -76,9 +76,8 @@ public class BullseyeTarget : ArrowTarget
 		float textureCoordsPixelDistance = 2f * texCoordDist * textureWidthInPixels;
 
 		int ring = 0;
-		// Ring radii are given for a 1024-pixel texture. Integer division gives 2048 -> 2 and 1536
-		// -> 1.
-		int scale = textureWidthInPixels / 1024;
+		// Ring radii are given for a 1024-pixel texture and scale with the width: 1536 gives 1.5.
+		float scale = textureWidthInPixels / 1024f;
 		// Ring 11 is the innermost ring. It plays the bullseye sound, and its score text gets a
 		// "!" and double the large scale. Beyond 611 * scale the ring stays 0 and nothing is
 		// scored.

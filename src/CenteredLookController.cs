@@ -84,9 +84,7 @@ public class CenteredLookController : MonoBehaviour {
 		// Duration grows with the distance to cover: 45 degrees of pitch gives 0.1 + 0.5 = 0.6
 		// seconds.
 		float	verticalDuration	= 0.1f + Mathf.Abs( MiscUtilities.NormalizeDegAngle( cameraTransform.localRotation.eulerAngles.x ) ) / 90.0f;
-		// This reads the quaternion's y component, which lies in -1..1, not an angle in degrees,
-		// so this term adds at most about 0.011 seconds.
-		float	horizontalDuration	= 0.1f + Mathf.Abs( MiscUtilities.NormalizeDegAngle( transform.localRotation.y ) ) / 90.0f;
+		float	horizontalDuration	= 0.1f + Mathf.Abs( MiscUtilities.NormalizeDegAngle( transform.localRotation.eulerAngles.y - originalOwnLocalRotation.eulerAngles.y ) ) / 90.0f;
 
 		CenterView( Mathf.Max( verticalDuration, horizontalDuration ), onComplete );
 	}

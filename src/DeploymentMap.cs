@@ -340,6 +340,10 @@ public class DeploymentMap : MonoBehaviour {
 	/// </summary>
 	private void OnExitTapped() {
 		if( selfIcon.marker != null ) {
+			// A drag in progress ends with its icon put back.
+			if( chosenArcherIcon != null ) chosenArcherIcon.iconGO.transform.position = originalIconPosition;
+			fingerId = -1;
+			chosenArcherIcon = null;
 			SlideOutMerryFiveIcons();
 			exitButton.SetActive( false );
 		}
@@ -481,6 +485,7 @@ public class DeploymentMap : MonoBehaviour {
 			marker.archerIcon = archerIcon;
 		} else {
 			// Destroy!
+			archerIcon.iconGO.transform.parent = iconBoard.transform;
 			archerIcon.iconGO.transform.position = archerIcon.originalPosition;
 			archerIcon.marker = null;
 		}

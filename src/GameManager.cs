@@ -16,6 +16,7 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 	}
 
 	private const float kDurationOfWindChange = 5.0f;
+	private const float kTimeBetweenWindChanges = 10.0f;
 	private const float fogHeightFactor = 0.0005f;
 
 	/// <summary>
@@ -56,6 +57,10 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 			{
 				windSound.Stop();
 				windStrength = 0;
+			}
+			else if (_windType == WindType.ChangesWithTime)
+			{
+				timeTillNextWind = kTimeBetweenWindChanges;
 			}
 		}
 	}
@@ -250,6 +255,7 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 		print("new wind: " + targetWindStrength);
 		
 		isAnimatingWind = true;
+		timeTillNextWind = kTimeBetweenWindChanges;
 		// Kill any running change first, so two tweens never fight over windStrength or the zone's
 		// rotation.
 		Go.killAllTweensWithTarget(this);
@@ -274,8 +280,7 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 		if (windType == WindType.ChangesWithTime)
 		{
 			UpdateWindSound();
-			// timeTillNextWind is never set here, so a timed change fires only after something
-			// else makes it positive.
+			// Choosing this wind type starts the countdown, and each new wind starts it again.
 			if (timeTillNextWind > 0)
 			{
 				timeTillNextWind -= Time.deltaTime;
@@ -302,9 +307,8 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 			// strength. Between changes it holds its last value.
 			windSound.volume = .7f * Mathf.Abs(windStrength) / kMaxWindStrength;
 		}
-		// Starts only for positive wind. A negative wind leaves the sound silent until it is
-		// played elsewhere.
-		if (windStrength > 0 && !windSound.isPlaying)
+		// Starts for any wind, blowing either way.
+		if (windStrength != 0 && !windSound.isPlaying)
 		{
 			windSound.Play();
 		}

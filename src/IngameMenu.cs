@@ -228,9 +228,9 @@ public class IngameMenu : MonoBehaviour , IMenuParent
 		Singletons.guiManager.FreezeControls();
 		Singletons.guiManager.HideGUI();
 		
-		// Kills tweens targeting this component, not the slider transform, so a running slide-in
-		// tween is not stopped by this call.
-		Go.killAllTweensWithTarget(this);
+		// Stops a running slide-in, so its OnSlidIn does not unfreeze the controls under the child
+		// menu.
+		Go.killAllTweensWithTarget(menuSliderTransform);
 		Go.to(menuSliderTransform, kSlideOutDuration, new GoTweenConfig().localPosition(hiddenPosition, false).setEaseType(GoEaseType.SineIn).onComplete(t => { OnSlidOut(); }));
 		state = State.SlidingOut;
 		

@@ -89,6 +89,7 @@ public class Menu : MonoBehaviour, IMenuParent
 
     private CenteredLookController parallaxController;
     private ConnectionGUI networkManager;
+    private float middlePoleScaleY;
 
     private Transform transform;
     private Vector3 hiddenPosition;
@@ -244,8 +245,7 @@ public class Menu : MonoBehaviour, IMenuParent
 
         // The middle pole spans only the on/off group. For example, if the group runs from y = 1.0
         // to y = 1.6, the pole is centred at -1.3 plus the first on/off board's height and scaled
-        // by 0.6 times its prefab Y scale. Because the scale is multiplied in, every later layout
-        // scales the pole again.
+        // by 0.6 times its prefab Y scale.
         if (onOffBoards.Count > 0)
         {
             middlePoleTransform.gameObject.SetActive(true);
@@ -253,7 +253,7 @@ public class Menu : MonoBehaviour, IMenuParent
             middlePoleTransform.localPosition = new Vector3(0, -0.5f * (middlePoleHeight + middlePoleTop) + onOffBoards[0].GetHeight(), leftPoleTransform.localPosition.z);
             var scale = middlePoleTransform.localScale;
             var height = Mathf.Abs(middlePoleTop - middlePoleHeight);
-            middlePoleTransform.localScale = new Vector3(scale.x, height * scale.y, scale.z);
+            middlePoleTransform.localScale = new Vector3(scale.x, height * middlePoleScaleY, scale.z);
         }
         else if (middlePoleTransform != null)
         {
@@ -446,6 +446,8 @@ public class Menu : MonoBehaviour, IMenuParent
         leftPoleTransform = menuSliderTransform.Find("LeftPole");
         rightPoleTransform = menuSliderTransform.Find("RightPole");
         middlePoleTransform = menuSliderTransform.Find("MiddlePole");
+        if (middlePoleTransform != null)
+            middlePoleScaleY = middlePoleTransform.localScale.y;
         
 
         menuCamera = transform.Find("CameraPivot/Camera").camera;

@@ -40,7 +40,7 @@ public class MouseLookiPhone : MonoBehaviour
 			rotationY += inputY * sensitivityY;
 			
 			rotationX = ClampAngle (rotationX, minimumX, maximumX);
-			rotationY = ClampAngle (rotationY, minimumY, maximumY);
+			rotationY = ClampAngle (MiscUtilities.NormalizeDegAngle(rotationY), minimumY, maximumY);
 			
 			Quaternion xQuaternion = Quaternion.AngleAxis (rotationX, Vector3.up);
 			Quaternion yQuaternion = Quaternion.AngleAxis (rotationY, Vector3.left);

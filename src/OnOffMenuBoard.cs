@@ -84,9 +84,8 @@ public class OnOffMenuBoard : MenuBoard {
 		
 		GameObject bottomRingGO = Instantiate(sTopHingePrefab, transform.position - (transform.up * 0.5f * GetHeight()), transform.rotation) as GameObject;
 		bottomHingeRingTransform = bottomRingGO.transform;
-		// Set before parenting, so this is the ring's world rotation at that moment, turning it
-		// upside down.
-		bottomHingeRingTransform.localRotation = Quaternion.Euler(0f, 0f, 180f);	// to flip it around
+		// The board's rotation, turned upside down.
+		bottomHingeRingTransform.rotation = transform.rotation * Quaternion.Euler(0f, 0f, 180f);	// to flip it around
 		bottomHingeRingTransform.parent = transform;
 		
 		// get a hold of the sound players

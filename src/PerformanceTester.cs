@@ -13,7 +13,7 @@ public class PerformanceTester : MonoBehaviour {
 		ConnectionGUI networkManager = Singletons.networkManager;
 		if (networkManager) {
 			if (networkManager.IsConnected()) {
-				// Length checks let the array hold fewer than seven entries at startup.
+				// Length checks let the array hold fewer than six entries.
 				if (toggleAbles.Length > 0) {
 					toggleAbles[0].SetActive(networkManager.check1Value);
 				}
@@ -32,9 +32,7 @@ public class PerformanceTester : MonoBehaviour {
 				if (toggleAbles.Length > 5) {
 					toggleAbles[5].SetActive(networkManager.check6Value);
 				}
-				if (toggleAbles.Length > 6) {
-					toggleAbles[6].SetActive(networkManager.check7Value);
-				}
+				RenderSettings.fog = networkManager.check7Value;
 			}
 			networkManager.onCheck1Changed += OnNetworkCheck1Changed;
 			networkManager.onCheck2Changed += OnNetworkCheck2Changed;
@@ -48,31 +46,40 @@ public class PerformanceTester : MonoBehaviour {
 	
 	#endregion
 	
-	/// <summary>
-	/// These handlers index the array without a length check.
-	/// </summary>
 	void OnNetworkCheck1Changed(bool checkValue) {
-		toggleAbles[0].SetActive(checkValue);
+		if (toggleAbles.Length > 0) {
+			toggleAbles[0].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck2Changed(bool checkValue) {
-		toggleAbles[1].SetActive(checkValue);
+		if (toggleAbles.Length > 1) {
+			toggleAbles[1].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck3Changed(bool checkValue) {
-		toggleAbles[2].SetActive(checkValue);
+		if (toggleAbles.Length > 2) {
+			toggleAbles[2].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck4Changed(bool checkValue) {
-		toggleAbles[3].SetActive(checkValue);
+		if (toggleAbles.Length > 3) {
+			toggleAbles[3].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck5Changed(bool checkValue) {
-		toggleAbles[4].SetActive(checkValue);
+		if (toggleAbles.Length > 4) {
+			toggleAbles[4].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck6Changed(bool checkValue) {
-		toggleAbles[5].SetActive(checkValue);
+		if (toggleAbles.Length > 5) {
+			toggleAbles[5].SetActive(checkValue);
+		}
 	}
 	
 	void OnNetworkCheck7Changed(bool checkValue) {

@@ -13,9 +13,9 @@ public class ShowHowToShootMenu : Menu {
 		name = "Show how to shoot Menu";
 		
 		AddVideoMenuBoard(
-			ConfigurationManager.Instance.isRightHanded ? "Shooting3" : "ShootingL1", 
+			ConfigurationManager.Instance.isRightHanded ? "Shooting1" : "ShootingL1", 
 			ConfigurationManager.Instance.isRightHanded ? "Shooting2" : "ShootingL2", 
-			ConfigurationManager.Instance.isRightHanded ? "Shooting1" : "ShootingL3",
+			ConfigurationManager.Instance.isRightHanded ? "Shooting3" : "ShootingL3",
 			null
 		);
 		AddStaticMenuBoard(IconType.None, "HowToShoot", Size.Medium);

@@ -46,9 +46,11 @@ public class VideoMenuBoard : StaticMenuBoard {
 	void UpdateVideo() {
 		Texture2D videoWhichTexture;  // which video is current
 		int videoWhichTotalNumberOfFrames = 16 * video1Texture.height / video1Texture.width;  // how many frames the first video has
+		int video2NumberOfFrames = 16 * video2Texture.height / video2Texture.width;
+		int video3NumberOfFrames = 16 * video3Texture.height / video3Texture.width;
 		if (videoFrameIndex < videoWhichTotalNumberOfFrames) videoWhichTexture = video1Texture;
-		else if (videoFrameIndex < 16 + videoWhichTotalNumberOfFrames) videoWhichTexture = video2Texture;
-		else if (videoFrameIndex < 32 + videoWhichTotalNumberOfFrames) videoWhichTexture = video3Texture;
+		else if (videoFrameIndex < video2NumberOfFrames + videoWhichTotalNumberOfFrames) videoWhichTexture = video2Texture;
+		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + videoWhichTotalNumberOfFrames) videoWhichTexture = video3Texture;
 		else videoWhichTexture = video4Texture;
 		
 		int columns = 4;  // there are 4 columns of video in each video texture spritesheet. This remains constant through videos in this menu
@@ -58,9 +60,9 @@ public class VideoMenuBoard : StaticMenuBoard {
 		int rows = videoWhichTexture.height / width;
 		int videoIndexInCurrentVideo;
 		if (videoFrameIndex < videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex;
-		else if (videoFrameIndex < 16 + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames;
-		else if (videoFrameIndex < 32 + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - 16;
-		else videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - 32;
+		else if (videoFrameIndex < video2NumberOfFrames + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames;
+		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - video2NumberOfFrames;
+		else videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - video2NumberOfFrames - video3NumberOfFrames;
 		
 		// determine new Offset and new Scale
 		float aspectRatio = videoScreenTransform.localScale.z / videoScreenTransform.localScale.x;

@@ -39,6 +39,7 @@ public class ViewPointScript : MonoBehaviour {
 			bowControls.SetSkills(playerPositionScript.archer.releaseSpeed, playerPositionScript.archer.choosingDuration, playerPositionScript.archer.accuracy);
 		} else {
 			Debug.LogError("no archer at this position!");
+			return;
 		}
 		bowControls.enabled = true;
 		bowControls.Activate();

@@ -33,7 +33,7 @@ public class WeatherVane : MonoBehaviour {
 		// update speed
 		angleSpeed += (dragForce - frictionForce) * Time.deltaTime;
 		// decide if we are fully turned
-		if ((angle - 90f) * (angle + angleSpeed - 90f) < 0f) {
+		if ((angle - 90f) * (angle + angleSpeed * Time.deltaTime - 90f) < 0f) {
 			turnSound.Play();
 		}
 

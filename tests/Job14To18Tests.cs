@@ -330,16 +330,33 @@ public class Job14To18Tests
     }
 
     [Fact]
+    public void BothAxesLookKeepsAViewRaisedAtResetWithinAnAbsolutePitchLimit()
+    {
+        Game.Start();
+        var look = new GameObject("Look").AddComponent<MouseLookiPhone>();
+        look.transform.localRotation = Quaternion.Euler(-10, 30, 0);
+        look.yLimitIsAbsolute = true;
+        look.Reset();
+        look.CustomUpdate();
+        Assert.True(Vector3.Distance(new Vector3(350, 30, 0), look.transform.localEulerAngles) < 0.01f);
+    }
+
+    [Fact]
     public void WindCompensationTurnsTheAimAgainstTheWind()
     {
         Vector3 shooter = Vector3.zero;
-        foreach (Vector3 target in new[] { new Vector3(0, 0, 50), new Vector3(0, 8, 50) })
+        foreach (Vector3 target in new[] { new Vector3(0, 0, 50), new Vector3(0, 30, 50) })
             foreach (float wind in new[] { 3f, -3f })
             {
                 Vector3 still = Ballistics.ComputeDirectionForStaticTarget(shooter, target, 60);
                 Vector3 aim = Ballistics.ComputeDirectionForMovingTargetWithWind(shooter, target, target, 60, 0.1f, new Vector3(wind, 0, 0));
                 Assert.True(Mathf.Sign(aim.x) == -Mathf.Sign(wind), "wind " + wind + " target " + target + ": aim " + aim);
                 Assert.Equal(still.y, aim.y, 4);
+                // Turned by the drift seen from above: the wind times the flight time, across 50 m.
+                float drift = Mathf.Abs(wind) * 50 / (60 * MiscUtilities.GetHorizontalComponent(still).magnitude);
+                Assert.Equal((float)(System.Math.Atan2(drift, 50) * 180 / System.Math.PI), Vector3.Angle(MiscUtilities.GetHorizontalComponent(aim), Vector3.forward), 2);
             }
+        // Out of reach: no direction, as for a static target.
+        Assert.Equal(Vector3.zero, Ballistics.ComputeDirectionForMovingTargetWithWind(shooter, new Vector3(0, 0, 500), new Vector3(0, 0, 500), 60, 0.1f, Vector3.right));
     }
 }

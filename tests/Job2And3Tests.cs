@@ -47,16 +47,16 @@ public class Job2And3Tests
         Game.Do("wait 3", "click Right-handed", "wait 2");
         var video = Game.Any<VideoMenuBoard>();
         var material = (Material)Game.Field(video, "videoMaterial");
-        // Shooting3 is 256 x 512 (8 rows of 4 frames), Shooting2 and Shooting1 256 x 256.
+        // Shooting1 and Shooting2 are 256 x 256 (4 rows of 4 frames), the last clip, Shooting3, 256 x 512.
         Assert.Equal(64, Game.Field(video, "totalNumberOfFrames"));
         int frame = (int)Game.Field(video, "videoFrameIndex");
         while ((int)Game.Field(video, "videoFrameIndex") == frame) EngineHost.Step();
         frame++;
-        Assert.Equal("Shooting3", material.mainTexture.name);
+        Assert.Equal("Shooting1", material.mainTexture.name);
         // The screen's aspect (0.081 / 0.144) cuts a middle band of each square frame.
         Assert.Equal(frame % 4 * 0.25f, material.mainTextureOffset.x, 4);
-        Assert.Equal(1 - (1 - 0.4375f * 0.5f + frame / 4) / 8f, material.mainTextureOffset.y, 4);
-        Assert.Equal(new Vector2(0.25f, 0.5625f / 8), material.mainTextureScale);
+        Assert.Equal(1 - (1 - 0.4375f * 0.5f + frame / 4) / 4f, material.mainTextureOffset.y, 4);
+        Assert.Equal(new Vector2(0.25f, 0.5625f / 4), material.mainTextureScale);
         Game.Wait(0.1f);
         Assert.Equal(frame, (int)Game.Field(video, "videoFrameIndex"));
         Game.Wait(0.05f);
@@ -69,7 +69,8 @@ public class Job2And3Tests
             if (seen.LastOrDefault() != material.mainTexture.name) seen.Add(material.mainTexture.name);
             Game.Wait(0.1167f);
         }
-        Assert.Equal(new[] { "Shooting3", "Shooting2", "Shooting1", "Shooting3" }, seen);
+        Assert.Equal(new[] { "Shooting1", "Shooting2", "Shooting3", "Shooting1" }, seen);
+        Game.NoErrors();
         Assert.Contains("Hold the bow with one finger. Draw the arrow back with a second finger, then let go.", Game.Texts());
 
         Game.Do("click Ok", "wait 2");

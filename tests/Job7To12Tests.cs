@@ -95,7 +95,16 @@ public class Job7To12Tests
         Game.Until(Playing);
         Game.Do("click PauseButton");
         Ready<PauseMenu>();
-        Game.Do("click Restart", "wait 6");
+        Game.Do("click Restart");
+        var vaneSound = GameObject.Find("WeatherVane/RoosterArrow").GetComponent<AudioSource>();
+        int turnSounds = 0;
+        for (int frame = 0; frame < 360; frame++)
+        {
+            object started = Game.Field(vaneSound, "m_StartRealtime");
+            EngineHost.Step();
+            if (!started.Equals(Game.Field(vaneSound, "m_StartRealtime"))) turnSounds++;
+        }
+        Assert.InRange(turnSounds, 1, 2);                               // as the rooster passes 90 degrees
         float second = game.windStrength;
         Assert.InRange(second, 2f, 5f);
         Assert.Contains("new wind: " + second, Game.log);
@@ -113,6 +122,23 @@ public class Job7To12Tests
         Assert.Null(Game.Any<LevelTipMenu>());
         Assert.True(GameObject.Find("WeatherVane"));
         Game.NoErrors();
+    }
+
+    [Fact]
+    public void WindThatChangesWithTimeTurnsEveryTenSeconds()
+    {
+        AtMainMenu();
+        var game = Game.Any<TargetRangeGame>();
+        var windType = typeof(GameManager).GetNestedType("WindType", System.Reflection.BindingFlags.NonPublic);
+        typeof(GameManager).GetProperty("windType", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(game, Enum.Parse(windType, "ChangesWithTime"));
+        Game.Wait(9.9f);
+        Assert.DoesNotContain(Game.log, l => l.StartsWith("new wind: "));
+        Game.Wait(5.2f);
+        Assert.InRange(game.windStrength, -5f, -2f);
+        Game.Wait(10);
+        Assert.InRange(game.windStrength, 2f, 5f);
+        Assert.Equal(2, Game.log.Count(l => l.StartsWith("new wind: ")));
     }
 
     [Fact]
