@@ -4,8 +4,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The main menu of a returning player (job 5) and multiplayer rounds (job 6).</summary>
-public class Job5And6Tests
+/// <summary>The main menu of a returning player and multiplayer rounds.</summary>
+public class MainMenuAndMultiplayerTests
 {
     /// <summary>A returning player (hasPlayedAtLeastOnce saved) at the main menu.</summary>
     static MainMenu AtMainMenu(RuntimePlatform platform = RuntimePlatform.WindowsEditor)

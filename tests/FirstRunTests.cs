@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2 and 3: the handedness question and the how-to-shoot tutorial of a first run.</summary>
-public class Job2And3Tests
+/// <summary>The handedness question and the how-to-shoot tutorial of a first run.</summary>
+public class FirstRunTests
 {
     static GameObject PlayerBow() => Game.Any<OverviewCameraScript>().playerPositionScript.archer.bowGO;
 

@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 4: a single-player round on the near range, from the main menu to the score menu.</summary>
-public class Job4Tests
+/// <summary>A single-player round on the near range, from the main menu to the score menu.</summary>
+public class SinglePlayerRoundTests
 {
     /// <summary>A returning player (hand and tutorial done) at the main menu, who starts a near round and skips the flyover.</summary>
     static void StartNearRound(RuntimePlatform platform, int best = 0)

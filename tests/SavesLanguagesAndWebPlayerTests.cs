@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Job10To13Tests
+public class SavesLanguagesAndWebPlayerTests
 {
     const RuntimePlatform Web = RuntimePlatform.WindowsWebPlayer;
     const string Hint1 = "gui: Click in the scene and drag downwards to draw the bow. Release to shoot.";
@@ -27,7 +27,7 @@ public class Job10To13Tests
     }
 
     [Fact]
-    public void Job10_ASettingAndABestScoreSurviveARestartThroughTheEncryptedFile()
+    public void ASettingAndABestScoreSurviveARestartThroughTheEncryptedFile()
     {
         Game.Start();
         Game.Do("wait 3", "click Right-handed", "wait 3", "click Ok", "wait 3", "click 640 360", "wait 3",
@@ -49,7 +49,7 @@ public class Job10To13Tests
     }
 
     [Fact]
-    public void Job10_DefaultsWithoutAFileAndAnOldSaveKeepsTheLevelTipDefault()
+    public void DefaultsWithoutAFileAndAnOldSaveKeepsTheLevelTipDefault()
     {
         Game.Start(platform: RuntimePlatform.Android);
         Game.Wait(1);
@@ -80,7 +80,7 @@ public class Job10To13Tests
     }
 
     [Fact]
-    public void Job10And13_TheWebPlayerShowsTheHintsSendsNothingBeforeTheApiAndKeepsPlayerPrefs()
+    public void TheWebPlayerShowsTheHintsSendsNothingBeforeTheApiAndKeepsPlayerPrefs()
     {
         Game.Start(platform: Web);
         Game.Wait(3);
@@ -115,7 +115,7 @@ public class Job10To13Tests
     }
 
     [Fact]
-    public void Job13_AfterThePageCallbackANewBestIsSubmitted()
+    public void AfterThePageCallbackANewBestIsSubmitted()
     {
         Game.Start(platform: Web);
         Game.Wait(1);
@@ -135,7 +135,7 @@ public class Job10To13Tests
         .First(t => t.text == text).transform.localScale.x;
 
     [Fact]
-    public void Job11_TheLanguageColumnElseEnglishAndGermanShrinksAndSwapsTheMenuTexts()
+    public void TheLanguageColumnElseEnglishAndGermanShrinksAndSwapsTheMenuTexts()
     {
         Game.Start(language: SystemLanguage.French);
         Game.Wait(3);

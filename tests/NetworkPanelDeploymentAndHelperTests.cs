@@ -4,9 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 to 18: the network debug panel, debug toggles, deployment map, joint data and the small
+/// <summary>The network debug panel, debug toggles, deployment map, joint data and the small
 /// components, in the TargetRange level (first run: the Left-Right menu is up).</summary>
-public class Job14To18Tests
+public class NetworkPanelDeploymentAndHelperTests
 {
     /// <summary>Receives the notice ConnectionGUI sends every object once a server starts or a client connects.</summary>
     class NoticeProbe : MonoBehaviour
@@ -25,7 +25,7 @@ public class Job14To18Tests
     static string Point(Vector2 p) => p.x.ToString("0.#", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.#", CultureInfo.InvariantCulture);
 
     [Fact]
-    public void Job14_StartServerThenRemoteSlidersAndChecksReachMenuAndPerformanceTester()
+    public void StartServerThenRemoteSlidersAndChecksReachMenuAndPerformanceTester()
     {
         NoticeProbe probe = StartLevel();
         Assert.Equal(new[] { "Connect", "Start Server", "127.0.0.1", "25000" }, EngineHost.guiTexts);
@@ -77,7 +77,7 @@ public class Job14To18Tests
     }
 
     [Fact]
-    public void Job15_TogglerButtonsToggleTheirObjectsAndFogRingsTheFog()
+    public void TogglerButtonsToggleTheirObjectsAndFogRingsTheFog()
     {
         StartLevel();
         GameObject[] objects = { new GameObject("FogRings"), new GameObject("Trees"), new GameObject("Rocks"), new GameObject("Birds") };
@@ -115,7 +115,7 @@ public class Job14To18Tests
     /// three player positions; IconBoard holds the icons Self and Scout (layer 14). Only Self is ever
     /// deployed (the level has only that archer).</summary>
     [Fact]
-    public void Job16_DeploymentMapDragsSwapsTrashesAndDeploysSelf()
+    public void DeploymentMapDragsSwapsTrashesAndDeploysSelf()
     {
         StartLevel();
         // The overview camera back in its slider (the shown menu holds it, as it holds the main camera), high over the range.
@@ -195,7 +195,7 @@ public class Job14To18Tests
     }
 
     [Fact]
-    public void Job17_JointDataRestoresAJointsSettingsOnAnotherObject()
+    public void JointDataRestoresAJointsSettingsOnAnotherObject()
     {
         StartLevel();
         GameObject body = new GameObject("Body"), from = new GameObject("From"), to = new GameObject("To");
@@ -242,7 +242,7 @@ public class Job14To18Tests
     }
 
     [Fact]
-    public void Job18_SmallComponentsAndHelpers()
+    public void SmallComponentsAndHelpers()
     {
         StartLevel();
         Transform camera = Camera.main.transform;

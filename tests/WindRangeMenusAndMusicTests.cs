@@ -5,8 +5,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7 (wind range), 8 (in-game menu), 9 (quit confirmation) and 12 (music).</summary>
-public class Job7To12Tests
+/// <summary>The wind range, the in-game menu, the quit confirmation and the music.</summary>
+public class WindRangeMenusAndMusicTests
 {
     static string returning;
     const RuntimePlatform Editor = RuntimePlatform.WindowsEditor, Android = RuntimePlatform.Android;
@@ -72,7 +72,7 @@ public class Job7To12Tests
     static float Angle(string path) => GameObject.Find(path).transform.localEulerAngles.y;
 
     [Fact]
-    public void Job7_TheWindRangeShowsItsTipThenReversesTheWindEachRoundAndDriftsTheArrow()
+    public void TheWindRangeShowsItsTipThenReversesTheWindEachRoundAndDriftsTheArrow()
     {
         AtMainMenu();
         Game.Do("click Far + wind", "click StartBoard");
@@ -142,7 +142,7 @@ public class Job7To12Tests
     }
 
     [Fact]
-    public void Job8_RestartResetsTheRoundAndEachSettingsBoardFlipsItsSavedSetting()
+    public void RestartResetsTheRoundAndEachSettingsBoardFlipsItsSavedSetting()
     {
         IEnumerable<string> Menu() => Game.Texts().Where(t => t != "11!"); // without the floating score
         AtMainMenu();
@@ -184,7 +184,7 @@ public class Job7To12Tests
     }
 
     [Fact]
-    public void Job9_QuitFromTheMainMenuEndsTheProgramAndBackReturns()
+    public void QuitFromTheMainMenuEndsTheProgramAndBackReturns()
     {
         AtMainMenu();
         Game.Do("wait 0.5", "key Escape", "wait 3");
@@ -199,7 +199,7 @@ public class Job7To12Tests
     }
 
     [Fact]
-    public void Job12_MusicCrossFadesBetweenSongsAndPicksTheClipOfTheSettings()
+    public void MusicCrossFadesBetweenSongsAndPicksTheClipOfTheSettings()
     {
         AtMainMenu();
         Assert.Equal("MainMenuSongBirds", Songs());
