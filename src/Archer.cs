@@ -57,9 +57,9 @@ public class Archer : MonoBehaviour
     }
     public virtual void OnShoot()
     {
-        // The bool cast uses Unity's object test, so an arrow that has already been destroyed
+        // The test uses Unity's object test, so an arrow that has already been destroyed
         // counts as none.
-        if ((bool)shotArrowControls)
+        if (shotArrowControls)
         {
             // Only the latest shot arrow reports to this archer; an earlier one still in flight
             // stops reporting.

@@ -191,11 +191,11 @@ public class ArrowControls : MonoBehaviour
     private void CheckForHit()
     {
         // Check if arrow has collided with anything
-        float sceneStartDistance = (arrowTop - startingLocation).magnitude;
+        float distanceFromStart = (arrowTop - startingLocation).magnitude;
         RaycastHit rayCastHit;
         // 110 units in a straight line from the tip's launch point. This is checked first, so an
         // arrow beyond that range never reports a hit.
-        if (sceneStartDistance > 110.0)
+        if (distanceFromStart > 110.0)
         {
             HitSky();
         }
@@ -252,15 +252,14 @@ public class ArrowControls : MonoBehaviour
         // Recomputed from the transform because the parent the arrow is stuck in may have moved.
         arrowTop = _transform.position + arrowDirection * length;
 
-        // This local hides the field. A click counts only while the game manager allows
-        // cancelling.
-        bool wasCancelPressed = Singletons.gameManager.CanCancelWatchCamera() && this.wasCancelPressed;
+        // A click counts only while the game manager allows cancelling.
+        bool shouldCancel = Singletons.gameManager.CanCancelWatchCamera() && wasCancelPressed;
 
         if( null != arrowTarget)
         {
             // StopWatching is raised on every fixed step while this holds. A handler should
             // unsubscribe on the first one, as Archer does.
-            if (!arrowTarget.KeepWatching(stateTime) || wasCancelPressed) {
+            if (!arrowTarget.KeepWatching(stateTime) || shouldCancel) {
                 if( arrowFollowCamera)
                 {
                     lastCameraPosition = arrowFollowCamera.transform.position;
@@ -271,7 +270,7 @@ public class ArrowControls : MonoBehaviour
                 }
             }
         }
-        else if( stateTime > kArrowTerrainStuckWatchTime || wasCancelPressed )
+        else if( stateTime > kArrowTerrainStuckWatchTime || shouldCancel )
         {
             Destroy(gameObject);
         }

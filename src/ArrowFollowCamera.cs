@@ -65,7 +65,7 @@ public class ArrowFollowCamera : MonoBehaviour
 	
 	float positionSmooth = 150;
 	float rotationSmooth = 2;
-	float rotationSaturationDuration = 1.25f;
+	float rotationSaturationRate = 1.25f;
 	float originalFov;
 	
 	// Pivot.
@@ -73,7 +73,7 @@ public class ArrowFollowCamera : MonoBehaviour
 	
 	public float zoomOutSpeed = 0.4f;
 	
-	float kCameraRotationAngle = 8.59f;
+	float kCameraRotationSpeed = 8.59f;
 	
 	bool cameraRotateLeft;
 	
@@ -92,7 +92,7 @@ public class ArrowFollowCamera : MonoBehaviour
 	// Shake.
 	Vector3 flightShakeVector;
 	float hitShakeIntensity;
-	float lastBowAmplitudeSign;
+	float lastShakeSign;
 	
 	OverviewCameraScript overviewCameraScript;
 	bool isInitialized;
@@ -143,9 +143,9 @@ public class ArrowFollowCamera : MonoBehaviour
 			// Distance grows from 0 to the target's end view distance over pivotZoomOutDuration
 			// seconds. This is in the parent's local space, because the hit vectors were converted
 			// when the camera was reparented.
-			float t = Mathf.Lerp(0, target.GetEndViewDistance(), stateTime / pivotZoomOutDuration);
+			float zoomOutDistance = Mathf.Lerp(0, target.GetEndViewDistance(), stateTime / pivotZoomOutDuration);
 			Vector3 lookOffset = new Vector3(0, 0.01f, 0);
-			Vector3 camTargetPos = cameraPositionWhenHit - origViewDirNotNormalized * t + lookOffset;
+			Vector3 camTargetPos = cameraPositionWhenHit - origViewDirNotNormalized * zoomOutDistance + lookOffset;
 			_transform.localPosition = Vector3.Lerp(_transform.localPosition, camTargetPos, Time.fixedDeltaTime * 5 * pivotZoomOutPosSmooth);
 		}
 		else if (kUseInertiaPivot)
@@ -270,11 +270,11 @@ public class ArrowFollowCamera : MonoBehaviour
 			// then oscillates with a frequency set by turbulence.
 			float inOutFactor = Mathf.Min(1, stateTime * 2.5f) * Mathf.Sin(6 * stateTime * turbulence); 
 			
-			float bowAmplitudeSign = Mathf.Sign(inOutFactor);
+			float shakeSign = Mathf.Sign(inOutFactor);
 			// The shake direction may be turned by up to ±15° around Y, only on a rising zero
 			// crossing and with a 40% chance, so direction changes happen where the offset is near
 			// zero.
-			if (bowAmplitudeSign != lastBowAmplitudeSign && bowAmplitudeSign == 1)
+			if (shakeSign != lastShakeSign && shakeSign == 1)
 			{
 				if (Random.value < 0.4f)
 				{
@@ -285,7 +285,7 @@ public class ArrowFollowCamera : MonoBehaviour
 			cameraTransform.localPosition = shakePositionFactor * inOutFactor * flightShakeVector;
 			cameraTransform.localEulerAngles = new Vector3(0,0, shakeRotationFactor * inOutFactor * flightShakeVector.x);
 			
-			lastBowAmplitudeSign = bowAmplitudeSign;
+			lastShakeSign = shakeSign;
 			break;
 		
 		case State.WatchingStationaryTarget:
@@ -328,7 +328,7 @@ public class ArrowFollowCamera : MonoBehaviour
 		Quaternion lookRotation = Quaternion.LookRotation(viewDirection);
 		// Rotation smoothing grows from 0 to full over 0.8 s (1 / 1.25) after a state change,
 		// which avoids a snap on entry.
-		float smoothSaturation = Mathf.Lerp(0, 1, stateTime * rotationSaturationDuration);
+		float smoothSaturation = Mathf.Lerp(0, 1, stateTime * rotationSaturationRate);
 		_transform.rotation = Quaternion.Slerp(
 			_transform.rotation, 
 			lookRotation, 
@@ -432,7 +432,7 @@ public class ArrowFollowCamera : MonoBehaviour
 	
 	void Orbit(Vector3 startTarget, Vector3 viewTarget, float height, float zoomOutSpeedFactor, float rotationSpeedFactor)
 	{
-		float deviation = kOrbitMobs ? 30 : kCameraRotationAngle;
+		float deviation = kOrbitMobs ? 30 : kCameraRotationSpeed;
 		// The angle grows linearly with stateTime in a random direction and is clamped to ±70°.
 		// For example, 8.59°/s reaches the clamp after about 8.1 s.
 		float angle = stateTime * (cameraRotateLeft ? -deviation : deviation);
@@ -458,7 +458,7 @@ public class ArrowFollowCamera : MonoBehaviour
 		_transform.position = Vector3.Lerp(originalCameraPosition, newTargetPos, 20 * cameraOrbitSpeed * Time.deltaTime);
 		Quaternion lookRotation = Quaternion.LookRotation(viewTarget - _transform.position);
 		
-		rotationSmoothSaturation = kOrbitMobs ? 1 : Mathf.Lerp(0, 1, stateTime * rotationSaturationDuration);
+		rotationSmoothSaturation = kOrbitMobs ? 1 : Mathf.Lerp(0, 1, stateTime * rotationSaturationRate);
 		_transform.rotation = Quaternion.Slerp(originalCameraRotation, lookRotation, Time.deltaTime * rotationSmoothSaturation * rotationSpeedFactor);
 	}
 	

@@ -10,7 +10,7 @@ public class Ballistics
 		float distVertical = target.y - shooter.y;
 	    	// http://en.wikipedia.org/wiki/Trajectory_of_a_projectile#Angle_required_to_hit_coordinate_.28x.2Cy.29
 		float v = initialSpeed;
-		float g = 12.262501f;
+		float g = ArrowControls.kGravity;
 		// The discriminant of the angle-to-hit formula. If it is negative, the target is out of
 		// range at this speed.
 		float underSquareRoot=Mathf.Pow(v,4) - g * (g * distHorizontal*distHorizontal + 2f * distVertical * v*v);
@@ -65,7 +65,7 @@ public class Ballistics
 	{
 		// Velocity is estimated from two samples taken diffTime apart. A diffTime of zero gives
 		// infinite values.
-		Vector3 ballOfTargetWorldVelocity = ((1.0f/diffTime) * (currentTargetPosition-previousTargetPosition));
+		Vector3 targetWorldVelocity = ((1.0f/diffTime) * (currentTargetPosition-previousTargetPosition));
 		
 		// http://forum.unity3d.com/viewtopic.php?p=927690#p927690
 		// assume the flight time of our arrow to the target is the time the target drives until we made our hit...
@@ -77,9 +77,9 @@ public class Ballistics
 		
 		do
 		{  // we can simply get the unintersting value related to the fact that the arrow flies in the xz-plane...
-			flightTime = flightTimeFromTo(ownPosition, TargetPositionAtTime(driveTime,currentTargetPosition,ballOfTargetWorldVelocity), releaseSpeed);
+			flightTime = flightTimeFromTo(ownPosition, TargetPositionAtTime(driveTime,currentTargetPosition,targetWorldVelocity), releaseSpeed);
 			
-			newTargetPos = TargetPositionAtTime(flightTime, currentTargetPosition,ballOfTargetWorldVelocity);
+			newTargetPos = TargetPositionAtTime(flightTime, currentTargetPosition,targetWorldVelocity);
 			
 			driveTime = flightTimeFromTo(ownPosition, newTargetPos, releaseSpeed);
 			++iteration;
@@ -97,7 +97,7 @@ public class Ballistics
 			return Vector3.zero;
 		}
 		
-		// Rotation axis perpiduclar to the vector arrowToHorizontalTargetVec and the up vector of worldspace
+		// Rotation axis perpendicular to the vector arrowToHorizontalTargetVec and the up vector of worldspace
 		Vector3 arrowToHorizontalTargetVec = MiscUtilities.GetHorizontalComponent(targetPos - ownPosition);
 		
 		// The horizontal vector is rotated about an axis perpendicular to it and to up, tilting it
@@ -149,9 +149,9 @@ public class Ballistics
 
 		// The sign of the cross product's y decides the turn direction around Y, against the wind,
 		// and the turn uses the angle between the two vectors seen from above.
-		float handedness = (cross.y < 0.0f) ? angle : -angle;
+		float signedAngle = (cross.y < 0.0f) ? angle : -angle;
 		
-		Quaternion offset = Quaternion.AngleAxis(handedness, Vector3.up);
+		Quaternion offset = Quaternion.AngleAxis(signedAngle, Vector3.up);
 
 		return offset * arrowDirection;
 	}

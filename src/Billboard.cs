@@ -18,7 +18,6 @@ public class Billboard : MonoBehaviour
 		
 		// Looks toward a point along the camera's backward direction, so the object faces parallel
 		// to the view, not toward the camera's position.
-		ownTransform.LookAt(ownTransform.position -
-			new Vector3(cameraForward.x, cameraForward.y, cameraForward.z), cameraTransform.up);
+		ownTransform.LookAt(ownTransform.position - cameraForward, cameraTransform.up);
 	}
 }

@@ -129,7 +129,7 @@ public class BowControls : MonoBehaviour
     private OverviewCameraScript overviewCameraScript = null;
     public void Activate ()
     {
-        MiscUtilities.SetLayerRecursively(this.gameObject, 19);
+        MiscUtilities.SetLayerRecursively(gameObject, (int)Layers.Layer.PlayerBow);
         Singletons.player.UseAndLoadStandardArrowType(ArrowControls.ArrowType.AllyArrowStandard);
         Singletons.player.OnStopWatchingArrow += OnStopWatchingArrow;
         sceneryCamera = _transform.parent.Find("Camera").GetComponent<Camera>();
@@ -151,7 +151,7 @@ public class BowControls : MonoBehaviour
     {
         _transform = transform;
 
-        bowBendAnimation = _transform.Find("Bow").transform.animation;
+        bowBendAnimation = _transform.Find("Bow").animation;
         bowBendAnimation.wrapMode = WrapMode.Loop;
         bowBendAnimationState = bowBendAnimation["Take 001"];
         bowBendAnimationState.wrapMode = WrapMode.Loop;
@@ -195,16 +195,14 @@ public class BowControls : MonoBehaviour
         // normal bowNormal. If the ray runs parallel to the plane the divisor is zero and the
         // result is not finite.
         float intersectionDistance = Vector3.Dot(bowNormal, bowPlaneCenter - arrowRay.origin) / Vector3.Dot(bowNormal, arrowRay.direction);
-        Vector3 ret = arrowRay.GetPoint(intersectionDistance);
-        return ret;
+        return arrowRay.GetPoint(intersectionDistance);
     }
 
     private float ComputeExtension(Vector3 potentialArrowPosition)
     {
         // Extension is the distance from the bow middle to the string point, minus the rest length
         // of the string. It is never negative, and it is always 0 while no arrow finger is held.
-        float ret = (arrowTouchId != -1) ? Mathf.Max(0, (bowMiddle - potentialArrowPosition).magnitude - bowEndData.zeroExtension) : 0;
-        return ret;
+        return (arrowTouchId != -1) ? Mathf.Max(0, (bowMiddle - potentialArrowPosition).magnitude - bowEndData.zeroExtension) : 0;
     }
 
     void ComputeMiddle() 
@@ -663,7 +661,7 @@ public class BowControls : MonoBehaviour
 
     void UpdateArrow ()
     {
-        bool isPositionUpdated = true;
+        bool needsFallback = true;
 
         if (arrowTouchId != -1)
         {
@@ -671,14 +669,14 @@ public class BowControls : MonoBehaviour
             if (IsValidArrowPosition (potentialArrowPosition))
             {
                 Singletons.player.loadedArrowTransform.position = potentialArrowPosition;
-                isPositionUpdated = false;
+                needsFallback = false;
             }
         }
 
         // fallback
-        if (isPositionUpdated)
+        if (needsFallback)
         {
-            Line plane = new Line(bowEndData.stringLeftAttach.position, (bowEndData.stringLeftAttach.position - bowEndData.stringRightAttach.position).normalized);
+            Line stringLine = new Line(bowEndData.stringLeftAttach.position, (bowEndData.stringLeftAttach.position - bowEndData.stringRightAttach.position).normalized);
 
             Vector3 bowRay = (bowMiddle - sceneryCameraTransform.position).normalized;
 
@@ -689,9 +687,9 @@ public class BowControls : MonoBehaviour
             // When the string touch is invalid, the arrow is put on the string line where it
             // crosses the vertical plane through the bow middle. If there is no single crossing,
             // the bow middle is projected onto the string instead.
-            if (plane.Intersect(planeBow) && plane.numIntersections == 1)
+            if (stringLine.Intersect(planeBow) && stringLine.numIntersections == 1)
             {
-                Singletons.player.loadedArrowTransform.position = plane.intersections[0];
+                Singletons.player.loadedArrowTransform.position = stringLine.intersections[0];
             }
             else
             {
@@ -711,20 +709,20 @@ public class BowControls : MonoBehaviour
         
         // Arrow shake follows a sine wave. On each rising zero crossing, with 40% chance, its
         // direction turns by up to ±10 degrees.
-        float phase = Mathf.Sin(5.2f * (Time.timeSinceLevelLoad + 0.5f));
-        float curSign = Mathf.Sign (phase);
+        float amplitude = Mathf.Sin(5.2f * (Time.timeSinceLevelLoad + 0.5f));
+        float curSign = Mathf.Sign (amplitude);
         if (curSign != lastArrowAmplitudeSign && curSign == 1 && UnityEngine.Random.value < 0.4f)
         {
-            Vector3 tmp = Quaternion.Euler (0, (0.5f - UnityEngine.Random.value) * 20, 0) * new Vector3 (shakeArrowVector.x, 0, shakeArrowVector.y);
+            Vector3 rotatedShake = Quaternion.Euler (0, (0.5f - UnityEngine.Random.value) * 20, 0) * new Vector3 (shakeArrowVector.x, 0, shakeArrowVector.y);
 
-            shakeArrowVector = new Vector2(tmp.x, tmp.z);
+            shakeArrowVector = new Vector2(rotatedShake.x, rotatedShake.z);
         }
 
         lastArrowAmplitudeSign = curSign;
 
         // The touch is offset by up to half of shakeFactor times the shake vector, which is at
         // most unit length, in pixels.
-        arrowModifiedPoint += 0.5f * shakeFactor * phase * shakeArrowVector;
+        arrowModifiedPoint += 0.5f * shakeFactor * amplitude * shakeArrowVector;
     }
 
     void UpdateBow ()
@@ -761,24 +759,24 @@ public class BowControls : MonoBehaviour
         {
             // On touch screens the bow is drawn away from the finger, at an offset rotated by the
             // bow angle and mirrored for the left hand, so the finger does not cover it.
-            Vector3 tmp = Quaternion.Euler (0, 0, isRightHanded ? kBowAngle : -kBowAngle) * new Vector3 (isRightHanded ? kBowOffsetX : -kBowOffsetX, kBowOffsetY);
-            bowModifiedPoint.x += tmp.x;
-            bowModifiedPoint.y += tmp.y;
+            Vector3 offset = Quaternion.Euler (0, 0, isRightHanded ? kBowAngle : -kBowAngle) * new Vector3 (isRightHanded ? kBowOffsetX : -kBowOffsetX, kBowOffsetY);
+            bowModifiedPoint.x += offset.x;
+            bowModifiedPoint.y += offset.y;
         }
         
-        float phase = Mathf.Sin(6.0f * Time.timeSinceLevelLoad);
-        float curSign = Mathf.Sign (phase);
+        float amplitude = Mathf.Sin(6.0f * Time.timeSinceLevelLoad);
+        float curSign = Mathf.Sign (amplitude);
         if (curSign != lastBowAmplitudeSign && curSign == 1 && UnityEngine.Random.value < 0.4f)
         {
-            Vector3 tmp = Quaternion.Euler (0, (0.5f - UnityEngine.Random.value) * kBowAngle, 0) * new Vector3 (shakeBowVector.x, 0, shakeBowVector.y);
+            Vector3 rotatedShake = Quaternion.Euler (0, (0.5f - UnityEngine.Random.value) * kBowAngle, 0) * new Vector3 (shakeBowVector.x, 0, shakeBowVector.y);
 
-            shakeBowVector = new Vector2(tmp.x, tmp.z);
+            shakeBowVector = new Vector2(rotatedShake.x, rotatedShake.z);
         }
 
         lastBowAmplitudeSign =  curSign;
 
         // Bow shake is weighted four times as much as arrow shake.
-        bowModifiedPoint += 2 * shakeFactor * phase * shakeBowVector;
+        bowModifiedPoint += 2 * shakeFactor * amplitude * shakeBowVector;
 
 
     }

@@ -93,7 +93,7 @@ public class BullseyeTarget : ArrowTarget
 		else if (textureCoordsPixelDistance <= 560 * scale) ring = 2;
 		else if (textureCoordsPixelDistance <= 611 * scale) ring = 1;
 
-		score = ring * 1;
+		score = ring;
 		print("Target hit, textureCoords: " + textureCoords + " distInPixels: " + textureCoordsPixelDistance + " ring: " + ring + " score:  " + score);
 			
 		// Add score

@@ -55,23 +55,22 @@ public class Line
 	/// </summary>
 	public bool Intersect (Cone cone)
 	{
-		float dot = Vector3.Dot(cone.axis, direction);
+		float axisDotDir = Vector3.Dot(cone.axis, direction);
 		float cosAngleSqr = cone.cosAngle * cone.cosAngle;
 		
 		//compute quadratic equation coefficients
 		Vector3 diff = origin - cone.vertex;
-		float dirDotAxis = Vector3.Dot(cone.axis,diff);
-		float dirDotDir = Vector3.Dot(direction,diff);
+		float axisDotDiff = Vector3.Dot(cone.axis,diff);
+		float dirDotDiff = Vector3.Dot(direction,diff);
 		float diffDot = Vector3.Dot(diff,diff);
 		
 		// c1 is half the linear coefficient, which is why discr is c1²−c0·c2 and the roots are
 		// (−c1±root)/c2.
-		float c2 = dot * dot - cosAngleSqr;
-		float c1 = dot * dirDotAxis - cosAngleSqr * dirDotDir;
-		float c0 = dirDotAxis * dirDotAxis - cosAngleSqr * diffDot;
+		float c2 = axisDotDir * axisDotDir - cosAngleSqr;
+		float c1 = axisDotDir * axisDotDiff - cosAngleSqr * dirDotDiff;
+		float c0 = axisDotDiff * axisDotDiff - cosAngleSqr * diffDot;
 		
 		//solve quadratic equation
-		const float ZERO_TOLERANCE = 1e-05f;
 		if ( Mathf.Abs(c2) >= ZERO_TOLERANCE )
 		{
 			//equation c2*r^2+c1*r+c0=0 is quadratic
@@ -84,7 +83,7 @@ public class Line
 			}
 			else if ( discr > ZERO_TOLERANCE )
 			{
-				//line intersix cone in two distinct points
+				//line intersects cone in two distinct points
 				float root = Mathf.Sqrt(discr), inv = 1.0f/c2;
 				numIntersections = 0;
 				
@@ -118,7 +117,7 @@ public class Line
 			}
 			else
 			{
-				//only one intersection point but it might be on the hypercone origin_
+				//only one intersection point but it might be on the hypercone origin
 				intersections[0] = origin - c1/c2*direction;
 				diff = intersections[0]-cone.vertex;
 				if ( Vector3.Dot(diff,cone.axis) > 0.0f )

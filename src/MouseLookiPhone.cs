@@ -89,9 +89,9 @@ public class MouseLookiPhone : MonoBehaviour
 		// not to the pitch at reset.
 		if (yLimitIsAbsolute) {
 			// compute rotationY and originalRotation a bit differently
-			Vector3 lrot = transform.localRotation.eulerAngles;
-			rotationY = -lrot.x;				// start from wherever it's looking right now
-			originalRotation = Quaternion.Euler(0f, lrot.y, lrot.z);
+			Vector3 localEuler = transform.localRotation.eulerAngles;
+			rotationY = -localEuler.x;				// start from wherever it's looking right now
+			originalRotation = Quaternion.Euler(0f, localEuler.y, localEuler.z);
 		}
 		else {
 			rotationY = 0f;

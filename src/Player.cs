@@ -34,7 +34,7 @@ public class Player : Archer {
 		
 		loadedArrowControls.name = "UserArrow " + loadedArrowControls.gameObject.GetInstanceID();
 		
-		MiscUtilities.SetLayerRecursively(loadedArrowControls.gameObject, 19); // player arrow layer
+		MiscUtilities.SetLayerRecursively(loadedArrowControls.gameObject, (int)Layers.Layer.PlayerBow);
 	}
 	
 	public void OnArrowCameraReturned() {
@@ -42,7 +42,7 @@ public class Player : Archer {
 	}
 	
 	protected override void OnArrowEvent(ArrowControls sender, ArrowControls.ArrowEvent _event) {
-		MonoBehaviour.print("Player.OnArrowEvent:" + _event.Type);
+		print("Player.OnArrowEvent:" + _event.Type);
 		if (_event.Type == ArrowControls.ArrowEvent.EType.StopWatching) { // player switches out of arrow cam
 			if (OnStopWatchingArrow != null) { OnStopWatchingArrow(); }
 		}

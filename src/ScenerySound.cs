@@ -22,8 +22,8 @@ public class ScenerySound : MonoBehaviour
 
     void Update()
     {
-        var dist = (pos - Camera.main.transform.position).sqrMagnitude;
+        var sqrDistance = (pos - Camera.main.transform.position).sqrMagnitude;
         // Comparing squared distances avoids a square root every frame.
-        soundSource.enabled = dist < maxDistanceSquared;
+        soundSource.enabled = sqrDistance < maxDistanceSquared;
     }
 }

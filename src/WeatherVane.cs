@@ -24,10 +24,10 @@ public class WeatherVane : MonoBehaviour {
 	void Update () {
 		float force = Singletons.gameManager.windStrength;
 		// Negative wind sets a target of 0 degrees, and zero or positive wind sets 180.
-		float direction = force < 0f ? 0 : 180;
+		float targetAngle = force < 0f ? 0 : 180;
 
 		// add wind force
-		float dragForce = (direction - angle) * kForceFactor * Mathf.Abs(force);
+		float dragForce = (targetAngle - angle) * kForceFactor * Mathf.Abs(force);
 		// add friction
 		float frictionForce = angleSpeed * kFrictionFactor;
 		// update speed
