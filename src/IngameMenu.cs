@@ -119,7 +119,7 @@ public class IngameMenu : MonoBehaviour , IMenuParent
 		pauseButtonTransform = displayTransform.Find("PauseButton");
 
 		currentScoreText = boardTransform.Find("CurrentScoreText").GetComponent<TextMesh>();
-		this.originalCurrentScoreColor = currentScoreText.color;
+		originalCurrentScoreColor = currentScoreText.color;
 
 		originalSettingsButtonPos = settingsButtonTransform.localPosition;
 		originalPauseButtonPos = pauseButtonTransform.localPosition;
@@ -130,9 +130,9 @@ public class IngameMenu : MonoBehaviour , IMenuParent
         slideInSound = menuSounds.Find("SlideIn").GetComponent<SoundSource>();
         slideOutSound = menuSounds.Find("SlideOut").GetComponent<SoundSource>();
 
-        GameObject singlePlayerIconPrefab = boardTransform.Find("SinglePlayerArrow").gameObject;
-        singlePlayerIconPrefab.SetActive(false);
-        arrowIcons.Add(singlePlayerIconPrefab);
+        GameObject originalArrowIcon = boardTransform.Find("SinglePlayerArrow").gameObject;
+        originalArrowIcon.SetActive(false);
+        arrowIcons.Add(originalArrowIcon);
 
         // Create nine arrows of various shifts
         for (int i = 0; i < 3; i++)
@@ -142,13 +142,13 @@ public class IngameMenu : MonoBehaviour , IMenuParent
                 // skip first one since it already exists
                 if (i == 0 && j == 0) continue;
 
-                GameObject arrowClone = Instantiate(singlePlayerIconPrefab) as GameObject;
+                GameObject arrowClone = Instantiate(originalArrowIcon) as GameObject;
                 arrowIcons.Add(arrowClone);
                 arrowClone.transform.parent = boardTransform;
                 // Clones form a 3x3 grid stepping 0.27 units left per column and down per row from
                 // the original; i=1, j=2 lands at (-0.54, -0.27) from it.
-                arrowClone.transform.localPosition = singlePlayerIconPrefab.transform.localPosition - 0.27f * (Vector3.right * j + Vector3.up * i);
-                arrowClone.transform.localRotation = singlePlayerIconPrefab.transform.localRotation;
+                arrowClone.transform.localPosition = originalArrowIcon.transform.localPosition - 0.27f * (Vector3.right * j + Vector3.up * i);
+                arrowClone.transform.localRotation = originalArrowIcon.transform.localRotation;
                 arrowClone.SetActive(false);
             }
         }
@@ -284,18 +284,18 @@ public class IngameMenu : MonoBehaviour , IMenuParent
 		childMenu = pauseMenu;
 		// Pressed buttons sink along local z by kPressedOffset hundredths; OnSlidOut puts them
 		// back.
-		Vector3 buttonPressshift = originalPauseButtonPos + new Vector3(0, 0, 0.01f*-kPressedOffset);
+		Vector3 pressedButtonPos = originalPauseButtonPos + new Vector3(0, 0, 0.01f*-kPressedOffset);
 		Go.killAllTweensWithTarget(pauseButtonTransform);
-		Go.to (pauseButtonTransform, kButtonAnimDuration, new GoTweenConfig().localPosition(buttonPressshift, false));
+		Go.to (pauseButtonTransform, kButtonAnimDuration, new GoTweenConfig().localPosition(pressedButtonPos, false));
 		Hide();
 	}
 	
 	void OnSettingsButtonPressed()
 	{
 		childMenu = settingsMenu;
-		Vector3 buttonPressshift = originalSettingsButtonPos + new Vector3(0, 0, 0.01f*-kPressedOffset);
+		Vector3 pressedButtonPos = originalSettingsButtonPos + new Vector3(0, 0, 0.01f*-kPressedOffset);
 		Go.killAllTweensWithTarget(settingsButtonTransform);
-		Go.to(settingsButtonTransform, kButtonAnimDuration, new GoTweenConfig().localPosition(buttonPressshift, false));
+		Go.to(settingsButtonTransform, kButtonAnimDuration, new GoTweenConfig().localPosition(pressedButtonPos, false));
 		Hide();
 	}
 	
@@ -388,7 +388,7 @@ public class IngameMenu : MonoBehaviour , IMenuParent
         }
         for (int i = 0; i < numPlayers - 1; i++)
         {
-            horizontalDividers[i].transform.localPosition = originalHorizontalDividerLocalPos - Vector3.up * (float)(i + 1) * localSpaceOffset;
+            horizontalDividers[i].transform.localPosition = originalHorizontalDividerLocalPos - Vector3.up * (i + 1) * localSpaceOffset;
         }
 
         for (int i = 0; i < 4; i++)
@@ -485,7 +485,7 @@ public class IngameMenu : MonoBehaviour , IMenuParent
             for (int i = 0; i < numPlayers; ++i)
             {
                 TextMesh multiPlayerScoreText = multiPlayerScoreTexts[i].GetComponent<TextMesh>();
-                multiPlayerScoreText.text = string.Empty + multiplayerScores[i];
+                multiPlayerScoreText.text = multiplayerScores[i].ToString();
             }
         }
     }

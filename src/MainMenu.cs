@@ -213,8 +213,7 @@ public class MainMenu : Menu {
 		
 					var showInfoMenuPrefab = Resources.Load("Menus/ShowHowToShootMenu") as GameObject;
 					
-					var mainCamera = Camera.main;
-					var cameraTransform = mainCamera.transform;
+					var cameraTransform = Camera.main.transform;
 		
 					childMenu = (Instantiate(showInfoMenuPrefab,cameraTransform.position,cameraTransform.rotation) as GameObject).GetComponent<Menu>();
 					childMenu.Invoke("Show",0.1f);

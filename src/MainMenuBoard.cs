@@ -101,9 +101,9 @@ public class MainMenuBoard : MenuBoard {
 			originalPositions[i] = buttons[i].transform.localPosition;
 			
 			buttonMaterials[i] = new List<Material>();
-			buttonMaterials[i].Add(((GameObject)buttons[i].transform.Find("WoodenFrame").gameObject).renderer.material);
-			buttonMaterials[i].Add(((GameObject)buttons[i].transform.Find("MetalBrackets").gameObject).renderer.material);
-			buttonMaterials[i].Add(((GameObject)buttons[i].transform.Find("Bolts").gameObject).renderer.material);
+			buttonMaterials[i].Add(buttons[i].transform.Find("WoodenFrame").gameObject.renderer.material);
+			buttonMaterials[i].Add(buttons[i].transform.Find("MetalBrackets").gameObject.renderer.material);
+			buttonMaterials[i].Add(buttons[i].transform.Find("Bolts").gameObject.renderer.material);
 		}
 		
 		UpdateButtons();
@@ -166,13 +166,13 @@ public class MainMenuBoard : MenuBoard {
 	public override void ProcessTouchEnded (int fingerId) {
 		if(fingerId == sliderFingerId) {
 			
-			var localPosition = targetLocalPosition.x;
+			var targetX = targetLocalPosition.x;
 			
 			var minDist = float.PositiveInfinity;
 			selectedPlayerNumber = -1;
 			
 			for(var i = 0;i < 4;i++) {
-				var currDist = Mathf.Abs(slotPositions[i].x-localPosition);
+				var currDist = Mathf.Abs(slotPositions[i].x-targetX);
 				// The nearest slot wins. On a tie, the lower player count is kept.
 				if(selectedPlayerNumber == -1 || currDist < minDist) {
 					minDist = currDist;

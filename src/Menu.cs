@@ -31,7 +31,7 @@ public class Menu : MonoBehaviour, IMenuParent
 
     /// <summary>
     /// Command boards flap in one after another: the first after this many seconds, each next one
-    /// kShowtimeDifference later, each jittered by up to half of kShowtimeRandom either way.
+    /// kCommandBoardShowtimeDifference later, each jittered by up to half of kCommandBoardShowtimeRandom either way.
     /// </summary>
     private const float kCommandBoardFirstDelay = 0.575f;
     private const float kCommandBoardShowtimeRandom = 0.2f;
@@ -83,7 +83,7 @@ public class Menu : MonoBehaviour, IMenuParent
             return _isInteractionAllowed; }
         set {
             _isInteractionAllowed = value;
-            fingerId = -1f;
+            fingerId = -1;
         }
     }
 
@@ -233,7 +233,7 @@ public class Menu : MonoBehaviour, IMenuParent
         i = 0;
 
         // y where the on/off group starts, the bottom end of the middle pole.
-        float middlePoleHeight = y;
+        float middlePoleStartY = y;
 
         for (int j = 0; j < onOffBoards.Count; j++)
         {
@@ -249,10 +249,10 @@ public class Menu : MonoBehaviour, IMenuParent
         if (onOffBoards.Count > 0)
         {
             middlePoleTransform.gameObject.SetActive(true);
-            float middlePoleTop = y;
-            middlePoleTransform.localPosition = new Vector3(0, -0.5f * (middlePoleHeight + middlePoleTop) + onOffBoards[0].GetHeight(), leftPoleTransform.localPosition.z);
+            float middlePoleEndY = y;
+            middlePoleTransform.localPosition = new Vector3(0, -0.5f * (middlePoleStartY + middlePoleEndY) + onOffBoards[0].GetHeight(), leftPoleTransform.localPosition.z);
             var scale = middlePoleTransform.localScale;
-            var height = Mathf.Abs(middlePoleTop - middlePoleHeight);
+            var height = Mathf.Abs(middlePoleEndY - middlePoleStartY);
             middlePoleTransform.localScale = new Vector3(scale.x, height * middlePoleScaleY, scale.z);
         }
         else if (middlePoleTransform != null)
@@ -303,7 +303,7 @@ public class Menu : MonoBehaviour, IMenuParent
         state = State.Hidden;
 
         // Restore camera parent
-        UnityEngine.Camera.main.transform.parent = cameraOriginalParent;
+        Camera.main.transform.parent = cameraOriginalParent;
 
         switch (chosenCommand)
         {
@@ -415,7 +415,7 @@ public class Menu : MonoBehaviour, IMenuParent
     }
 
     private MenuBoard touchedBoard;
-    private float fingerId = -1;
+    private int fingerId = -1;
 
     private Rigidbody menuRigidbody;
     private SoundSource slideInSound;
@@ -489,7 +489,7 @@ public class Menu : MonoBehaviour, IMenuParent
             sCommandBoardPrefab = Resources.Load("Menus/CommandBoard") as GameObject;
         }
 
-        UnityEngine.Camera.main.fieldOfView = OverviewCameraScript.GetDefaultFOV();
+        Camera.main.fieldOfView = OverviewCameraScript.GetDefaultFOV();
         menuCamera.fieldOfView = 60;
         
         menuCamera.transform.localPosition = new Vector3(
@@ -619,7 +619,7 @@ public class Menu : MonoBehaviour, IMenuParent
     /// ProcessNonMenuBoardTouchBegan.
     /// </summary>
     private void OnTouchBegan( int _fingerId, Vector2 position ) {
-        if (fingerId != -1f)
+        if (fingerId != -1)
         {
             return;
         }
@@ -748,8 +748,7 @@ public class Menu : MonoBehaviour, IMenuParent
     protected virtual void SlideIn() {
         gameObject.SetActive(true);
 
-        var theCamera = UnityEngine.Camera.main;
-        var cameraTransform = theCamera.transform;
+        var cameraTransform = Camera.main.transform;
         transform.position = cameraTransform.position;
         transform.rotation = cameraTransform.rotation;
         cameraOriginalParent = cameraTransform.parent;

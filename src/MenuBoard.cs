@@ -19,10 +19,10 @@ public class MenuBoard : MonoBehaviour
     /// </summary>
     public virtual void DoLayout(int index, ref float y)
     {
-        Vector3 scale = transform.localPosition;
+        Vector3 localPosition = transform.localPosition;
         float height = GetHeight();
         transform.localPosition = new Vector3(
-               scale.x,
+               localPosition.x,
                -(y + 0.5f * height),
                parentMenu.leftPoleTransform.localPosition.z);
         y += height;
@@ -71,13 +71,13 @@ public class MenuBoard : MonoBehaviour
             textTransform.GetComponent<TextMesh>().text = text;
             // Text shrinks by line count: 2 or 3 lines use the middle scale, 4 or more the
             // smallest. German text is then shrunk by a further 10%.
-            int count = text.Split(new char[] { '\n' }).Length;
+            int lineCount = text.Split(new char[] { '\n' }).Length;
             float scale = textTransform.localScale.x;
-            if (count >= 4)
+            if (lineCount >= 4)
             {
                 scale = 0.01636021f;
             }
-            else if (count > 1)
+            else if (lineCount > 1)
             {
                 scale = 0.01936021f;
             }

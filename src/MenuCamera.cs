@@ -10,7 +10,7 @@ public class MenuCamera : MonoBehaviour {
 
     void Awake ()
     { 
-        lightGO = MiscUtilities.FindInChildren(base.transform.parent.parent.gameObject, "MenuLight");
+        lightGO = MiscUtilities.FindInChildren(transform.parent.parent.gameObject, "MenuLight");
         if (!Application.isWebPlayer && !Application.isEditor)
         {
             lightGO.SetActive (false);

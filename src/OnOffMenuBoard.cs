@@ -118,14 +118,14 @@ public class OnOffMenuBoard : MenuBoard {
 			return false;
 		}
 		// determine how we tapped
-		bool isTappedOnTheLeftSideBySwipingForward = boardGO.transform.InverseTransformPoint(hitPosition).x < 0f;
+		bool tappedLeftSide = boardGO.transform.InverseTransformPoint(hitPosition).x < 0f;
 		// Which side counts as "right" depends on whether the board faces away from or toward the
 		// slider, so the hit side is combined with the facing.
-		tappedRight = isTappedOnTheLeftSideBySwipingForward == (transform.parent.InverseTransformDirection(transform.forward).z > 0f);
+		tappedRight = tappedLeftSide == (transform.parent.InverseTransformDirection(transform.forward).z > 0f);
 		
 		// start from the flat rotation of the side currently shown
-		float needsRotation = (state == State.ShowingOn) ? 0f : 180f;
-		transform.localEulerAngles = new Vector3(0f, needsRotation, 0f);
+		float shownSideYAngle = (state == State.ShowingOn) ? 0f : 180f;
+		transform.localEulerAngles = new Vector3(0f, shownSideYAngle, 0f);
 		
 		// figure which way is the shortest to turn to the other side
 		float selfTurnAmt = 0f;

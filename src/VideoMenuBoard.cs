@@ -44,37 +44,37 @@ public class VideoMenuBoard : StaticMenuBoard {
 	}
 	
 	void UpdateVideo() {
-		Texture2D videoWhichTexture;  // which video is current
-		int videoWhichTotalNumberOfFrames = 16 * video1Texture.height / video1Texture.width;  // how many frames the first video has
+		Texture2D currentVideoTexture;  // which video is current
+		int video1NumberOfFrames = 16 * video1Texture.height / video1Texture.width;  // how many frames the first video has
 		int video2NumberOfFrames = 16 * video2Texture.height / video2Texture.width;
 		int video3NumberOfFrames = 16 * video3Texture.height / video3Texture.width;
-		if (videoFrameIndex < videoWhichTotalNumberOfFrames) videoWhichTexture = video1Texture;
-		else if (videoFrameIndex < video2NumberOfFrames + videoWhichTotalNumberOfFrames) videoWhichTexture = video2Texture;
-		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + videoWhichTotalNumberOfFrames) videoWhichTexture = video3Texture;
-		else videoWhichTexture = video4Texture;
+		if (videoFrameIndex < video1NumberOfFrames) currentVideoTexture = video1Texture;
+		else if (videoFrameIndex < video2NumberOfFrames + video1NumberOfFrames) currentVideoTexture = video2Texture;
+		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + video1NumberOfFrames) currentVideoTexture = video3Texture;
+		else currentVideoTexture = video4Texture;
 		
 		int columns = 4;  // there are 4 columns of video in each video texture spritesheet. This remains constant through videos in this menu
 		// Frames are square: frame width in pixels equals frame height, so rows = height / frame
 		// width.
-		int width = videoWhichTexture.width / columns;
-		int rows = videoWhichTexture.height / width;
-		int videoIndexInCurrentVideo;
-		if (videoFrameIndex < videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex;
-		else if (videoFrameIndex < video2NumberOfFrames + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames;
-		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + videoWhichTotalNumberOfFrames) videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - video2NumberOfFrames;
-		else videoIndexInCurrentVideo = videoFrameIndex - videoWhichTotalNumberOfFrames - video2NumberOfFrames - video3NumberOfFrames;
+		int frameWidth = currentVideoTexture.width / columns;
+		int rows = currentVideoTexture.height / frameWidth;
+		int frameIndexInCurrentVideo;
+		if (videoFrameIndex < video1NumberOfFrames) frameIndexInCurrentVideo = videoFrameIndex;
+		else if (videoFrameIndex < video2NumberOfFrames + video1NumberOfFrames) frameIndexInCurrentVideo = videoFrameIndex - video1NumberOfFrames;
+		else if (videoFrameIndex < video2NumberOfFrames + video3NumberOfFrames + video1NumberOfFrames) frameIndexInCurrentVideo = videoFrameIndex - video1NumberOfFrames - video2NumberOfFrames;
+		else frameIndexInCurrentVideo = videoFrameIndex - video1NumberOfFrames - video2NumberOfFrames - video3NumberOfFrames;
 		
 		// determine new Offset and new Scale
 		float aspectRatio = videoScreenTransform.localScale.z / videoScreenTransform.localScale.x;
-		float x = (videoIndexInCurrentVideo % columns) * (1f / columns);
+		float x = (frameIndexInCurrentVideo % columns) * (1f / columns);
 		// Flips the row into UV space (v grows upward) and shifts by half the unused height so a
 		// screen narrower than a frame shows its middle.
-		float y = 1f - (1f - (1f - aspectRatio) * 0.5f /*to vertically recenter*/+ (videoIndexInCurrentVideo / columns)) * (1f / rows);
+		float y = 1f - (1f - (1f - aspectRatio) * 0.5f /*to vertically recenter*/+ (frameIndexInCurrentVideo / columns)) * (1f / rows);
 		Vector2 offset = new Vector2(x, y);
 		Vector2 scale = new Vector2(1f / columns, aspectRatio * (1f / rows));
 		
 		// alter the material UV
-		videoMaterial.SetTexture("_MainTex", videoWhichTexture);
+		videoMaterial.SetTexture("_MainTex", currentVideoTexture);
 		videoMaterial.SetTextureOffset("_MainTex", offset);
 		videoMaterial.SetTextureScale("_MainTex", scale);
 	}
