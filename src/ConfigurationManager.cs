@@ -289,7 +289,7 @@ public class ConfigurationManager {
 			_hasShownLevelTip_TargetRangeFarWithWind = ES2.Load<bool>(tag + "hasShownLevelTip_TargetRangeFarWithWind", settings);
 		
 		// Recover from save game if not in the most recent format
-		if(2 > version)
+		if(version < kVersion)
 			UpdateVersionFrom (version);
 	}
 	

@@ -91,14 +91,14 @@ public class DeploymentMap : MonoBehaviour {
 		// Grab all the markers depending on the positions the
 		// enemies (PlayerPositionScript) have in the map
 		markers = new List<Marker>();
-		// Markers sit on surface hits, layer mask 8192 being layer 13, along the line from the
+		// Markers sit on surface hits, layer 13, along the line from the
 		// overview camera to each position script; positions the line misses get no marker.
 		markerPrefab = Resources.Load( "Prefabs/Marker" ) as GameObject;
 		Vector3 cameraPosition = GameObject.Find( "CameraSlider/OverviewCamera" ).transform.position;
 		Color transparentColor = new Color( 1, 1, 1, 0 );
 		foreach( PlayerPositionScript ppScript in FindObjectsOfType( typeof( PlayerPositionScript ) ) ) {
 			RaycastHit hitInfo;
-			if( Physics.Linecast( cameraPosition, ppScript.transform.position, out hitInfo, 8192 ) ) {
+			if( Physics.Linecast( cameraPosition, ppScript.transform.position, out hitInfo, Layers.Mask(Layers.Layer.OverviewMap) ) ) {
 
 				// The small lift along up keeps the marker just above the surface it was hit on.
 				GameObject go = Instantiate( markerPrefab, hitInfo.point + transform.up * 0.01f, transform.rotation ) as GameObject;
@@ -152,8 +152,8 @@ public class DeploymentMap : MonoBehaviour {
 					PlaceArcherIcon( m, a, false );
 					
 					// Then set the icon transparent
-					Color ahoraEsTransparente = a.iconGO.renderer.material.color;
-					a.iconGO.renderer.material.color = new Color( ahoraEsTransparente.r, ahoraEsTransparente.g, ahoraEsTransparente.b, 0 );
+					Color iconColor = a.iconGO.renderer.material.color;
+					a.iconGO.renderer.material.color = new Color( iconColor.r, iconColor.g, iconColor.b, 0 );
 					a.iconGO.SetActive( false );
 				}
 			}
@@ -198,7 +198,7 @@ public class DeploymentMap : MonoBehaviour {
 		Vector3 chosenIconPosition = Vector3.zero;
 		// Same surface layer as the markers; on a miss the icon snaps to the map origin instead of
 		// staying put.
-		if( Physics.Raycast( pickRay, out hitInfo, float.PositiveInfinity, 8192 ) ) {
+		if( Physics.Raycast( pickRay, out hitInfo, float.PositiveInfinity, Layers.Mask(Layers.Layer.OverviewMap) ) ) {
 			chosenIconPosition = hitInfo.point;
 		} else {
 			Debug.LogError( "Couldn't find point on deployment map for finger pos " + fingerPosition );
@@ -235,10 +235,10 @@ public class DeploymentMap : MonoBehaviour {
 		}
 		
 		// Move the player to the chosen player position
-		PlayerPositionScript meOne = selfIcon.marker.playerPositionScript;
-		Singletons.player.transform.position = meOne.transform.position;
+		PlayerPositionScript selfPosition = selfIcon.marker.playerPositionScript;
+		Singletons.player.transform.position = selfPosition.transform.position;
 		// The player stands at this spot, so the archer spawned for it is hidden.
-		meOne.archer.gameObject.SetActive( false );
+		selfPosition.archer.gameObject.SetActive( false );
 		
 		hasDeployedArchers = true;
 	}
@@ -268,11 +268,11 @@ public class DeploymentMap : MonoBehaviour {
 			Go.to( m.markerGO, kIconBoardSlideDuration, config );
 		}
 		
-		Color partCol = new Color( 0.5f, 0.5f, 0.5f, 1 );
+		Color opaqueIconColor = new Color( 0.5f, 0.5f, 0.5f, 1 );
 		foreach( ArcherIcon ai in archerIcons ) {
 			if( ai.marker != null ) {
 				ai.iconGO.SetActive( true );
-				ai.iconGO.renderer.material.colorTo( kIconBoardSlideDuration, partCol, GoMaterialColorType.FullColor );
+				ai.iconGO.renderer.material.colorTo( kIconBoardSlideDuration, opaqueIconColor, GoMaterialColorType.FullColor );
 			}
 		}
 	}
@@ -294,7 +294,7 @@ public class DeploymentMap : MonoBehaviour {
 		config.materialColor( desiredColor, GoMaterialColorType.FullColor );
 		config.onComplete( theTween => OnFadeInComplete() );
 
-		Go.to( this.gameObject, kOverviewFadeDuration, config );
+		Go.to( gameObject, kOverviewFadeDuration, config );
 	}
 
 	private void FadeOutOverviewMap() {
@@ -307,7 +307,7 @@ public class DeploymentMap : MonoBehaviour {
 		config.materialColor( desiredColor, GoMaterialColorType.FullColor );
 		config.onComplete( theTween => OnFadeOutComplete() );
 		
-		Go.to( this.gameObject, kOverviewFadeDuration, config );
+		Go.to( gameObject, kOverviewFadeDuration, config );
 		
 		Color zeroAlpha = new Color( 1, 1, 1, 0 );
 		foreach( Marker m in markers ) {
@@ -396,8 +396,8 @@ public class DeploymentMap : MonoBehaviour {
 		Ray pickRay = overviewCamera.ScreenPointToRay( new Vector3( position.x, position.y ) );
 		
 		RaycastHit hitInfo;
-		// Icons are picked on layer mask 16384, layer 14, apart from the map surface.
-		if( Physics.Raycast( pickRay, out hitInfo, float.PositiveInfinity, 16384 ) ) {
+		// Icons are picked on layer 14, apart from the map surface.
+		if( Physics.Raycast( pickRay, out hitInfo, float.PositiveInfinity, Layers.Mask(Layers.Layer.OverviewMapMarker) ) ) {
 			foreach( ArcherIcon icon in archerIcons ) {
 				if( icon.iconGO == hitInfo.collider.gameObject ) {
 					fingerId = _fingerId;

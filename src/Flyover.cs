@@ -60,8 +60,8 @@ public class Flyover : MonoBehaviour
 		// Splines play in child-name order, not hierarchy order. String comparison puts "Spline
 		// 10" before "Spline 2".
 		splines.Sort(
-			delegate(CameraSpline go1, CameraSpline go2){ 
-				return go1.name.CompareTo(go2.name); 
+			delegate(CameraSpline spline1, CameraSpline spline2){ 
+				return spline1.name.CompareTo(spline2.name); 
 			});
 
 		// This needs children named "Camera 1" and "Camera 2".
@@ -70,10 +70,9 @@ public class Flyover : MonoBehaviour
 
 		cameraGO1.SetActive(false);
 		cameraGO2.SetActive(false);
-		Camera camera1 = cameraGO1.camera;
 		float default_fov = OverviewCameraScript.GetDefaultFOV();
 		cameraGO2.camera.fieldOfView = default_fov;
-		camera1.fieldOfView = default_fov;
+		cameraGO1.camera.fieldOfView = default_fov;
 	}
 
 	private void ActivateSpline()

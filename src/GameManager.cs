@@ -83,9 +83,9 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 		{
 			Singletons.musicManager.FadeTo(MusicManager.Song.TargetRange);
 			GameObject leftRightMenuPrefab = Resources.Load("Menus/LeftRightMenu") as GameObject;
-			Transform center = Camera.main.transform;
+			Transform cameraTransform = Camera.main.transform;
 			print("creating left-right menu");
-			childMenu = (Instantiate(leftRightMenuPrefab, center.position, center.rotation) as GameObject).GetComponent<Menu>();
+			childMenu = (Instantiate(leftRightMenuPrefab, cameraTransform.position, cameraTransform.rotation) as GameObject).GetComponent<Menu>();
 			// Shown after a short delay rather than immediately, so it appears after instantiation
 			// has settled.
 			childMenu.Invoke("Show", .1f);
@@ -95,9 +95,9 @@ public abstract class GameManager : MonoBehaviour, IMenuParent
 		else if (!Application.isWebPlayer && !ConfigurationManager.Instance.hasShownTutorial)
 		{
 			Singletons.musicManager.FadeTo(MusicManager.Song.TargetRange);
-			GameObject showHowToShoot = Resources.Load("Menus/ShowHowToShootMenu") as GameObject;
-			Transform center = Camera.main.transform;
-			childMenu = (Instantiate(showHowToShoot, center.position, center.rotation) as GameObject).GetComponent<Menu>();
+			GameObject showHowToShootMenuPrefab = Resources.Load("Menus/ShowHowToShootMenu") as GameObject;
+			Transform cameraTransform = Camera.main.transform;
+			childMenu = (Instantiate(showHowToShootMenuPrefab, cameraTransform.position, cameraTransform.rotation) as GameObject).GetComponent<Menu>();
 			childMenu.Invoke("Show", .1f);
 			childMenu.menuParent = this;
 			destroyChildMenuOnFinish = true;

@@ -56,8 +56,7 @@ public class MusicManager : MonoBehaviour
 		}
 		maxVolume = sources[0].volume;
 
-		TimeManager timeManager = Singletons.timeManager;
-		timeManager.OnTimeWarpChangedEvent += OnTimeWarpChanged;
+		Singletons.timeManager.OnTimeWarpChangedEvent += OnTimeWarpChanged;
 		
 		ConfigurationManager.Instance.OnConfigurationChanged += OnConfigurationChanged;
 		OnConfigurationChanged();
@@ -166,11 +165,11 @@ public class MusicManager : MonoBehaviour
 			switch (song)
 			{
 			case Song.MainMenu:
-				clip = sound ? mainMenuSongBirds : mainMenuSongNoBirds;;
+				clip = sound ? mainMenuSongBirds : mainMenuSongNoBirds;
 				break;
 				
 			case Song.TargetRange:
-				clip = sound ? targetRangeSongBirds : targetRangeSongNoBirds;;
+				clip = sound ? targetRangeSongBirds : targetRangeSongNoBirds;
 				break;
 			}
 		}

@@ -39,9 +39,7 @@ public class OverviewCameraScript : MonoBehaviour {
 		ownTransform = transform;
 		overviewCamera = ownTransform.Find("OverviewCamera").GetComponent<Camera>();
 		overviewCamera.fieldOfView = GetDefaultFOV();
-		GameObject cameraGO = overviewCamera.gameObject;
-
-		activeCameraTransform = cameraTransform = cameraGO.transform;
+		activeCameraTransform = cameraTransform = overviewCamera.transform;
 				
 		guiManager = Singletons.guiManager;
 				
@@ -150,7 +148,7 @@ public class OverviewCameraScript : MonoBehaviour {
 		flyoverDup.SetActive(true);
 		Flyover flyoverScript = flyoverDup.GetComponent<Flyover>();
 
-		flyoverScript.Play(new Flyover.OnSwitchSplinesCallback(OnSwitchSplinesCallback), new OnEndCallback(OnFlyoverFinished), cancelable);
+		flyoverScript.Play(OnSwitchSplinesCallback, OnFlyoverFinished, cancelable);
 		
 		ChangeToState(State.Intro);
 

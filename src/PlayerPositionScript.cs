@@ -193,9 +193,9 @@ public class PlayerPositionScript : MonoBehaviour
         // The distance is capped at 20 and scaled to a maximum of 1.5 s, with a floor of 0.35 s.
         // For example, 10 units gives 0.75 s, 2 units gives 0.15 s (raised to 0.35 s), and 40
         // units gives 1.5 s.
-        float newAngleDuration = Mathf.Max(0.35f, 1.5f * Mathf.Min(20, Vector3.Distance(overviewCameraSliderTransform.position, viewPointTransform.position)) / 20);
+        float zoomDuration = Mathf.Max(0.35f, 1.5f * Mathf.Min(20, Vector3.Distance(overviewCameraSliderTransform.position, viewPointTransform.position)) / 20);
 
-        Go.to(overviewCameraSliderTransform, newAngleDuration,
+        Go.to(overviewCameraSliderTransform, zoomDuration,
               new GoTweenConfig()
               .localPosition(transform.InverseTransformPoint(viewPointTransform.position))
               .localRotation(Quaternion.Inverse(viewPointTransform.rotation) * cameraTransform.rotation)
@@ -220,25 +220,24 @@ public class PlayerPositionScript : MonoBehaviour
         overviewCameraScript.SetActiveCamera(null);
         viewPointScript.DeactivatePlayerControl();
 
-        Transform cameraParentTransform = overviewCameraObject.transform;
         // Restore the original parent so the overview camera stops following this spot.
-        cameraParentTransform.parent = originalCameraParentTransform;
+        overviewCameraSliderTransform.parent = originalCameraParentTransform;
 
         if(keepPosition){
-            cameraParentTransform.position = position;
-            cameraParentTransform.rotation = rotation;
+            overviewCameraSliderTransform.position = position;
+            overviewCameraSliderTransform.rotation = rotation;
             OnZoomedOut();
         }
         else {
             // Tween back to the pose that ZoomIn saved, over a fixed 0.6 s.
-            Go.to(cameraParentTransform, 0.6f,
+            Go.to(overviewCameraSliderTransform, 0.6f,
                   new GoTweenConfig()
                   .position(oldOverviewCameraPos)
                   .onComplete((t) => {
                 OnZoomedOut();
             })
                   .setEaseType(GoEaseType.SineOut)
-                  .eulerAngles(new Vector3(oldOverviewCameraRotation.eulerAngles.x, oldOverviewCameraRotation.eulerAngles.y, oldOverviewCameraRotation.eulerAngles.z))
+                  .eulerAngles(oldOverviewCameraRotation.eulerAngles)
             );
             // The state stays ZoomingOut until the tween's onComplete sets Idle.
             state = EState.ZoomingOut;

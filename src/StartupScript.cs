@@ -109,7 +109,7 @@ public class StartupScript : MonoBehaviour
 		backPlane = GameObject.Find("Backplane").gameObject;
 		// Stretches the plane to the screen's aspect ratio. For example, 1920x1080 gives an x
 		// scale of about 1.78.
-		backPlane.transform.localScale = new Vector3((float) Screen.width / (float) Screen.height, 1, 1);
+		backPlane.transform.localScale = new Vector3((float) Screen.width / Screen.height, 1, 1);
 		frontPlaneA = GameObject.Find("Frontplane A").gameObject;
 		frontPlaneB = GameObject.Find("Frontplane B").gameObject;
 		startupCamera =	GameObject.Find("Startupcamera");

@@ -47,11 +47,6 @@ public class TargetRangeGame : GameManager
     /// </summary>
     private string[] colorNames = new string[4];
 
-    public TargetRangeGame()
-        : base()
-    {
-    }
-
     void Awake()
     {
         // map
@@ -131,13 +126,13 @@ public class TargetRangeGame : GameManager
     private void DestroyAllArrows()
     {
         // kind of kludgy, but it works
-        ArrowControls[] arrowControlses = FindObjectsOfType(typeof(ArrowControls)) as ArrowControls[];
-        foreach (ArrowControls arrowControlsGO in arrowControlses)
+        ArrowControls[] arrows = FindObjectsOfType(typeof(ArrowControls)) as ArrowControls[];
+        foreach (ArrowControls arrow in arrows)
         {
-            if (arrowControlsGO.State == ArrowControls.EState.Flying ||
-                arrowControlsGO.State == ArrowControls.EState.Stuck)
+            if (arrow.State == ArrowControls.EState.Flying ||
+                arrow.State == ArrowControls.EState.Stuck)
             {
-                Destroy(arrowControlsGO.gameObject);
+                Destroy(arrow.gameObject);
             }
         }
     }
@@ -364,9 +359,9 @@ public class TargetRangeGame : GameManager
         DisableShooting();
         // The round is shown 1-based; for example, numRound 1 reads as round 2 of 3. The second
         // text names the previous player and score, then the next player's color.
-        string text1 = string.Format(TranslationManager.Instance.GetText("RoundXofY"), 1 + numRound, kNumMultiPlayerRounds);
-        string text2 = string.Format(TranslationManager.Instance.GetText("PlayerXgotYPoints"), colorNames[lastPlayerIndex], lastPlayerScore, colorNames[activePlayerIndex]);
-        nextTurnMenu.SetTexts(text1, text2);
+        string titleText = string.Format(TranslationManager.Instance.GetText("RoundXofY"), 1 + numRound, kNumMultiPlayerRounds);
+        string scoreText = string.Format(TranslationManager.Instance.GetText("PlayerXgotYPoints"), colorNames[lastPlayerIndex], lastPlayerScore, colorNames[activePlayerIndex]);
+        nextTurnMenu.SetTexts(titleText, scoreText);
         nextTurnMenu.Show();
         state = State.ShowNextTurn;
     }

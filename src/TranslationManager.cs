@@ -84,7 +84,7 @@ public class TranslationManager
             // matching ids and keeps the rest.
             if (idsToText.ContainsKey(id))
             {
-                UnityEngine.Debug.LogWarning("Language " + systemLanguage.ToString() + " contains duplicate entry for " + id);
+                Debug.LogWarning("Language " + systemLanguage.ToString() + " contains duplicate entry for " + id);
             }
 
             idsToText[id] = translatedText;
@@ -101,7 +101,7 @@ public class TranslationManager
         }
         else
         {
-            UnityEngine.Debug.LogWarning("No entry for '" + key + "'");
+            Debug.LogWarning("No entry for '" + key + "'");
             return "!" + key;
         }
     }
